@@ -1,0 +1,21 @@
+using MilaVia.Classes;
+using MilaVia.Dialogs;
+using MilaVia.Controls;
+using MilaVia.Resources;
+using System.Windows.Forms;
+using MilaVia.Workplace;
+using MilaVia.Forms;
+namespace AlbeFen
+{
+    /// <summary>
+    /// Versoin changer interface for abstraction.
+    /// </summary>
+    public interface VersionChangerInterface
+    {
+        /// <summary>
+        /// Holds the saved selections and the options read by the scan and the update.
+        /// </summary>
+        VersionChangerMappings Mappings{get;}
+        VersionFile ExampleForFormating{get;}        
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Windows.Forms;
+using MilaVia.Types;
+
+namespace MilaVia.Dialogs
+{
+    public class MMToolStripMenuItem : ToolStripMenuItem
+    {
+        public OnUpdateCommand OnUpdate;
+
+        public MMToolStripMenuItem(string Text)
+            : base(Text)
+        { }
+
+        /// <summary>
+        /// The callback must assign the whole struct. Only its enabled flag is applied to the item.
+        /// </summary>
+        public void UpdateControls(object sender, EventArgs e)
+        {
+            if (OnUpdate != null)
+            {
+                UpadateCommandStruct ucs;
+                ucs.enabled = this.Enabled;
+                ucs.visible = this.Visible;
+
+                OnUpdate(out ucs);
+
+                Enabled = ucs.enabled;
+            }
+        }
+    }
+}
