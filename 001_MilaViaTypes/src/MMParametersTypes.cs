@@ -15,11 +15,14 @@ namespace MilaVia.Types
 
     public enum MMLogMessageType
     {
-        Unkown,
+        Unknown,
         Info,
         Warning,
         Error,
-        Error_Debug
+        Error_Debug,
+        Exception,
+        Debug,
+        Control
     }
 
     public delegate void OnProcessFile(string fileName);

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Forms;
 using MilaVia.Classes;
 using MilaVia.Dialogs;
-using MilaVia.Files;
 using MilaVia.Types;
 using System.Data;
 

@@ -18,7 +18,7 @@ namespace AlbeFen
             try { 
                 if (args.Length > 1)
                 {
-                    MMApplication.RunConsole(MMApplication.ConsoleMode.BaseOperation);
+                    MMApplication.RunConsole(MMApplication.ConsoleMode.eCONSOLE_ON_ERROR, "Aim");
                     if (VersionChangerConsole.UpdateVersions(args))
                         return;
                 }

@@ -31,7 +31,7 @@ namespace AlbeFen
 
         public static void WriteCmdLineInfo()
         {
-            MMApplication.OpenConsole();
+            MMApplication.OpenConsole("Aim");
             Console.WriteLine("");
             Console.Write(Path.GetFileName(Application.ExecutablePath));
             Console.WriteLine(" [-ParameterName ParameterValue] [-... ...] ...");
@@ -123,6 +123,7 @@ namespace AlbeFen
                         if (mapping == null)
                         {
                             MMApplication.DoAddLogMessage("AIM-Console", "Unknown argument " + key, MMLogMessageType.Error);
+                            WriteCmdLineInfo();
                             return false;
                         }
                         else
@@ -150,6 +151,7 @@ namespace AlbeFen
                     MMApplication.DoAddLogMessage("AIM-Console", "Press <Enter> key to continue...", MMLogMessageType.Control);
                     Console.ReadLine();
                 }
+                MMApplication.CloseLogFile();
             }//finaly
         } // UpdateVersions
 
@@ -239,11 +241,14 @@ namespace AlbeFen
                 if (paramvalue.ToUpper() == log_switch_console)
                 {
                     LOG_VALUE = log_switch_console;
-                    MMApplication.OpenConsole();
+                    MMApplication.OpenConsole("Aim");
                 }
                 else
                     if (MMUtils.IsFileNameValid(paramvalue))
+                    {
                         LOG_VALUE = paramvalue;
+                        MMApplication.OpenLogFile(LOG_VALUE);
+                    }
             }
             return true;
         }
@@ -309,7 +314,7 @@ namespace AlbeFen
             }
 
             // Either a path or a selection is required to find projects.
-            if (string.IsNullOrEmpty(SELECTION_VALUE) && string.IsNullOrEmpty(PATH_VALUE))
+            if (string.IsNullOrEmpty(SELECTION_VALUE) && string.IsNullOrEmpty(PATH_VALUE) && string.IsNullOrEmpty(FILE_VALUE))
             {
                 MMApplication.DoAddLogMessage("AIM-Console", "Please specify path or selection argument ", MMLogMessageType.Error);
                 return false;

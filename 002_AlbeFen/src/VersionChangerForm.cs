@@ -102,7 +102,7 @@ namespace AlbeFen
             }
             catch (Exception ex)
             {
-                AddErrorMessage(Translate("Failed to open selected file") + ", " + ex.Message);
+                AddErrorMessage(Translate("Failed to open selected file") + ", " + ex.Message, null);
             }
             finally
             {
@@ -120,7 +120,7 @@ namespace AlbeFen
                 {
                     return;
                 }
-                MilaVia.Dialogs.MMForm.OpenFileDialog.Filter = VersionChangerScanThread.ProjectFormats.GetFileDialogFilter(MMFileOperationSupported.mmOperationOpen);
+                MilaVia.Dialogs.MMForm.OpenFileDialog.Filter = VersionChangerScanThread.ProjectFormats.GetFileDialogFilter(MMFileOperationSupported.operation_Open);
                 MilaVia.Dialogs.MMForm.OpenFileDialog.Title = Translate("Please select selection file to open");
                 MilaVia.Dialogs.MMForm.OpenFileDialog.CheckFileExists = true;
                 MilaVia.Dialogs.MMForm.OpenFileDialog.CheckPathExists = true;
@@ -133,7 +133,7 @@ namespace AlbeFen
             }
             catch (Exception ex)
             {
-                AddErrorMessage(Translate("Failed to open selected file") + ", " + ex.Message);
+                AddErrorMessage(Translate("Failed to open selected file") + ", " + ex.Message, null);
             }
         }
 
@@ -154,7 +154,7 @@ namespace AlbeFen
             }
             catch (System.Exception ex)
             {
-                AddErrorMessage(Translate("Failed to save to '") + filename + "', " + ex.Message);
+                AddErrorMessage(Translate("Failed to save to '") + filename + "', " + ex.Message, null);
             }
             finally
             {
@@ -175,7 +175,7 @@ namespace AlbeFen
                 UpdateControls();
                 return true;
             }
-            AddErrorMessage("Failed to open file '" + filename + "'");
+            AddErrorMessage("Failed to open file '" + filename + "'", null);
             return false;
         }
 
@@ -199,7 +199,7 @@ namespace AlbeFen
         [MMMainMenuAttribute("{1}File|{12}Save selection as...", null, "CanDoIfNotBusy")]
         public void DoSaveAs(object sender, EventArgs e)
         {
-            MilaVia.Dialogs.MMForm.SaveFileDialog.Filter = VersionChangerScanThread.ProjectFormats.GetFileDialogFilter(MMFileOperationSupported.mmOperationSave);
+            MilaVia.Dialogs.MMForm.SaveFileDialog.Filter = VersionChangerScanThread.ProjectFormats.GetFileDialogFilter(MMFileOperationSupported.operation_Save);
             MilaVia.Dialogs.MMForm.SaveFileDialog.Title = Translate("Please specify name for the selection file");
             MilaVia.Dialogs.MMForm.SaveFileDialog.OverwritePrompt = true;
             if (MilaVia.Dialogs.MMForm.SaveFileDialog.ShowDialog() == DialogResult.OK)
@@ -284,7 +284,7 @@ namespace AlbeFen
         {
             try
             {
-                MilaVia.Dialogs.MMForm.OpenFileDialog.Filter = VersionChangerScanThread.FileFormats.GetFileDialogFilter(MMFileOperationSupported.mmOperationOpen);
+                MilaVia.Dialogs.MMForm.OpenFileDialog.Filter = VersionChangerScanThread.FileFormats.GetFileDialogFilter(MMFileOperationSupported.operation_Open);
                 MilaVia.Dialogs.MMForm.OpenFileDialog.Title = Translate("Please select .NET(C#,VB) or MFC(C++) project file");
                 MilaVia.Dialogs.MMForm.OpenFileDialog.CheckFileExists = true;
                 MilaVia.Dialogs.MMForm.OpenFileDialog.CheckPathExists = true;
@@ -301,7 +301,7 @@ namespace AlbeFen
             }
             catch (Exception ex)
             {
-                AddErrorMessage(Translate("Failed to add selected project file") + ", " + ex.Message);
+                AddErrorMessage(Translate("Failed to add selected project file") + ", " + ex.Message, null);
             }
         }
 
@@ -339,7 +339,7 @@ namespace AlbeFen
                 }
                 catch (Exception ex)
                 {
-                    AddErrorMessage(ex.Message);
+                    AddErrorMessage(ex.Message, null);
                 }
                 finally
                 {
@@ -587,7 +587,7 @@ namespace AlbeFen
             }
             catch(System.Exception ex)
             {
-                MMForm.AddErrorMessage("Updating checked items", ex.Message);
+                MMForm.AddErrorMessage("Updating checked items", ex.Message, null);
             }
             finally
             {

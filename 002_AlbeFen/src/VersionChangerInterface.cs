@@ -1,10 +1,6 @@
 using MilaVia.Classes;
 using MilaVia.Dialogs;
-using MilaVia.Controls;
-using MilaVia.Resources;
 using System.Windows.Forms;
-using MilaVia.Workplace;
-using MilaVia.Forms;
 namespace AlbeFen
 {
     /// <summary>

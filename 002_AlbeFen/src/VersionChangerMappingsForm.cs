@@ -38,7 +38,7 @@ namespace AlbeFen
         private bool IsIdTextValid(string txt, out string explanationText)
         {
             explanationText = null;
-            MMUtils.IsValidFieldName(txt, ref explanationText, "Id");
+            MMUtils.IsValidFieldName(txt, out explanationText, "Id");
 
             // An Id that names an existing formatter which is not a mapping would clash with a
             // built-in name.
@@ -192,6 +192,45 @@ namespace AlbeFen
                 if (createNew)
                     this.AddControls(null, ref lastControlTop, countControls++);
             }
+        }
+
+        /// <summary>
+        /// Adds the row of a mapping (null for the blank row) at top: the Id box and the C#, VB
+        /// and C++ mask boxes, named by their column and index; top moves below the row.
+        /// </summary>
+        private void AddControls(VersionChangerMapping mapping, ref int top, int index)
+        {
+            MMCheckBoxTextBox idControl = new MMCheckBoxTextBox();
+            idControl.Text = mapping == null ? "" : mapping.Name;
+            idControl.Checked = mapping != null && mapping.Activated;
+            idControl.CheckedChanged += ControlChanged;
+            AddRowControl(splitContainer1.Panel1, idControl, "Id", top, index, mapping);
+            AddRowControl(splitContainer2.Panel1, new MMTextBox(), "cs", top, index, mapping);
+            AddRowControl(splitContainer3.Panel1, new MMTextBox(), "vb", top, index, mapping);
+            AddRowControl(splitContainer3.Panel2, new MMTextBox(), "cp", top, index, mapping);
+            top = idControl.Bottom + 2;
+        }
+
+        private void AddRowControl(Control panel, MMTextBox control, string prefix, int top, int index, VersionChangerMapping mapping)
+        {
+            control.Name = prefix + index;
+            if (mapping != null && prefix != "Id")
+            {
+                VersionEntry entry = mapping.GetEntry(GetEntryKindFromControl(control));
+                control.Text = entry == null ? "" : entry.mask;
+            }
+            control.ReadOnly = mapping != null && mapping.ReadOnly;
+            control.Left = 2;
+            control.Top = top;
+            control.Width = panel.Width - 4;
+            control.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
+            control.TextChanged += ControlChanged;
+            panel.Controls.Add(control);
+        }
+
+        private void ControlChanged(object sender, EventArgs e)
+        {
+            UpdateControls();
         }
 
         private void ClearControls(Control sender)

@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Collections;
-using MilaVia.Workplace;
 using MilaVia.Classes;
 using MilaVia.Types;
-using MilaVia.Controls;
 using MilaVia.Dialogs;
-using MilaVia.Resources;
 using System.Windows.Forms;
 namespace AlbeFen
 {

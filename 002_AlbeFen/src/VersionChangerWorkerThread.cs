@@ -1,12 +1,8 @@
 using System.IO;
 using MilaVia.Classes;
 using MilaVia.Types;
-using MilaVia.Resources;
-using MilaVia.Controls;
 using MilaVia.Dialogs;
-using MilaVia.Workplace;
 using System.Windows.Forms;
-using MilaVia.Forms;
 namespace AlbeFen
 {
     public class VersionChangerWorkerThread

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MilaVia.Classes;
 using MilaVia.Dialogs;
 using MilaVia.Types;
-using MilaVia.Files;
 
 
 namespace AlbeFen

@@ -246,11 +246,12 @@ namespace MilaVia.Classes
 			return (null);
 		}
 
-	public static void CreateConsoleOutput()
+	public static void CreateConsoleOutput(string title)
 		{
 		const int STD_OUTPUT_HANDLE = -0xb;
 		const int CP_CONSOLEOUTPUTCP = 437;
 		MMWin32.AllocConsole();
+		Console.Title = title;
 		IntPtr stdHandle = MMWin32.GetStdHandle(STD_OUTPUT_HANDLE);
 		SafeFileHandle safeFileHandle = new SafeFileHandle(stdHandle, true);
 		FileStream fileStream = new FileStream(safeFileHandle, FileAccess.Write);

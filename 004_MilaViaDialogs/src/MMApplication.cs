@@ -371,7 +371,7 @@ namespace MilaVia.Dialogs
                 {
                     Console.ForegroundColor = ConsoleColor.Yellow;
                 }
-                else if (messageType == MMLogMessageType.Message)
+                else if (messageType == MMLogMessageType.Info)
                 {
                     Console.ForegroundColor = ConsoleColor.White;
                 }

@@ -28,4 +28,11 @@ namespace MilaVia.Dialogs
         ComboFolder = 1137,
         CheckBoxReadOnly = 1040,
     }
+    /// <summary>
+    /// Base of the open and save file dialog wrappers; each gives its own dialog.
+    /// </summary>
+    public abstract class MMFileDialog
+    {
+        public abstract FileDialog FileDialog { get; }
+    }
 }

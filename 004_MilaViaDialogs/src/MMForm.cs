@@ -153,7 +153,7 @@ namespace MilaVia.Dialogs
 			OpenFileDialog.CheckFileExists = true; 
 			OpenFileDialog.CheckPathExists = true; 
 			OpenFileDialog.FileName = filename;
-			OpenFileDialog.Filter = formats.GetFileDialogFilter(MilaVia.Types.MMFileOperationSupported.FILE_OPERATION_OPEN);
+			OpenFileDialog.Filter = formats.GetFileDialogFilter(MilaVia.Types.MMFileOperationSupported.operation_Open);
 			if ( OpenFileDialog.ShowDialog() == DialogResult.OK )
 			{
 				filename = OpenFileDialog.FileName;
@@ -166,7 +166,7 @@ namespace MilaVia.Dialogs
 		{
 			SaveFileDialog.CheckPathExists = true; 
 			SaveFileDialog.FileName = filename;
-			SaveFileDialog.Filter = formats.GetFileDialogFilter(MilaVia.Types.MMFileOperationSupported.FILE_OPERATION_SAVE);
+			SaveFileDialog.Filter = formats.GetFileDialogFilter(MilaVia.Types.MMFileOperationSupported.operation_Save);
 			if ( SaveFileDialog.ShowDialog() == DialogResult.OK )
 			{
 				filename = SaveFileDialog.FileName;
@@ -214,17 +214,17 @@ namespace MilaVia.Dialogs
 
 		public static void AddErrorMessage(string caption, string message, object obj)
 		{
-			MMApplication.DoAddLogMessage(caption, message,MilaVia.Types.MMLogMessageType.MM_LOG_MESSAGE_TYPE_ERROR);
+			MMApplication.DoAddLogMessage(caption, message,MilaVia.Types.MMLogMessageType.Error);
 		}
 
 		public static void AddInfoMessage(string caption, string message, object obj)
 		{
-			MMApplication.DoAddLogMessage(caption, message,MilaVia.Types.MMLogMessageType.MM_LOG_MESSAGE_TYPE_INFO);
+			MMApplication.DoAddLogMessage(caption, message,MilaVia.Types.MMLogMessageType.Info);
 		}
 
 		public static void AddWarningMessage(string caption, string message, object obj)
 		{
-			MMApplication.DoAddLogMessage(caption, message, MilaVia.Types.MMLogMessageType.MM_LOG_MESSAGE_TYPE_WARNING);
+			MMApplication.DoAddLogMessage(caption, message, MilaVia.Types.MMLogMessageType.Warning);
 		}
 
 		/// <summary>
@@ -486,7 +486,7 @@ namespace MilaVia.Dialogs
 			}
 			catch(Exception ex)
 			{
-				AddErrorMessage(ex.Message, MilaVia.Types.MMLogMessageType.MM_LOG_MESSAGE_TYPE_ERROR);
+				AddErrorMessage(ex.Message, MilaVia.Types.MMLogMessageType.Error);
 			}
 
 			// When the current language is not the first in the list, it is set again so this

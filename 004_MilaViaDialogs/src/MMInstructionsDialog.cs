@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using MilaVia.Drawing;
 using System.IO;
 
 namespace MilaVia.Dialogs

@@ -831,7 +831,7 @@ namespace MilaVia.Dialogs
 				{
 					errors.Add(msg);
 				}
-				else if (msg.MessageType == MMLogMessageType.Information)
+				else if (msg.MessageType == MMLogMessageType.Info)
 				{
 					informations.Add(msg);
 				}

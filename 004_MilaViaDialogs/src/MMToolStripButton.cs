@@ -13,7 +13,7 @@ namespace MilaVia.Dialogs
         public OnUpdateCommand OnUpdate;
 
         /// <summary>
-        /// The callback must assign the whole struct. Only its enabled flag is applied to the
+        /// The callback gets the current state by ref. Only its enabled flag is applied to the
         /// button.
         /// </summary>
         public void UpdateControls(object sender, EventArgs e)
@@ -24,7 +24,7 @@ namespace MilaVia.Dialogs
                 ucs.enabled = this.Enabled;
                 ucs.visible = this.Visible;
 
-                OnUpdate(out ucs);
+                OnUpdate(ref ucs);
 
                 Enabled = ucs.enabled;
             }
