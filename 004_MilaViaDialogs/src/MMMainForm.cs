@@ -862,7 +862,7 @@ namespace MilaVia.Dialogs
 
 		public MMLogMessage GetLastMessage()
 		{
-			return allMessages.GetAt(_MessageCount) as MMLogMessage;
+			return allMessages.GetAt(_MessageCount - 1) as MMLogMessage;
 		}
 
 		public bool GetSelection(int index)
@@ -897,9 +897,11 @@ namespace MilaVia.Dialogs
 				// The first call switches the view into virtual mode. Later calls skip this setup
 				// because VirtualMode is already true.
 				listView.RetrieveVirtualItem += OnRetrieveVirtualItem;
+				// Details is set before virtual mode: Mono sizes the auto-sized column then, by
+				// enumerating the items, which virtual mode does not allow.
+				listView.View = View.Details;
 				listView.VirtualMode = true;
 				listView.MultiSelect = true;
-				listView.View = View.Details;
 				listView.LabelEdit = false;
 				listView.GridLines = true;
 				listView.FullRowSelect = true;

@@ -173,7 +173,7 @@ namespace MilaVia.Dialogs
                 FieldInfo[] fieldInfos = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
                 foreach (FieldInfo fieldInfo in fieldInfos)
                 {
-                    if (fieldInfo.FieldType != typeof(System.IntPtr))
+                    if (fieldInfo.FieldType != typeof(System.IntPtr) && !fieldInfo.FieldType.IsPointer)
                     {//nie wolno sprawdzac tego typu
 
                         bool SprawdzaneJest = true;
