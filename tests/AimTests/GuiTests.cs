@@ -11,9 +11,40 @@ using Xunit;
 
 namespace AimTests
 {
-    public class GuiTests
+    public class GuiTests : MarshalByRefObject
     {
         readonly SampleProjects projects = new SampleProjects();
+
+        /// <summary>
+        /// Runs the calling test again in an application domain of its own and returns true, or,
+        /// inside that domain, returns false so the test goes on. Every window's translation walks
+        /// the static state, which grows with each window a process has shown; one program run
+        /// shows one window, a test run many.
+        /// </summary>
+        bool InOwnDomain([System.Runtime.CompilerServices.CallerMemberName] string test = null)
+        {
+            if (AppDomain.CurrentDomain.FriendlyName == test)
+                return false;
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+            setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            AppDomain domain = AppDomain.CreateDomain(test, null, setup);
+            GuiTests inDomain = (GuiTests)domain.CreateInstanceAndUnwrap(GetType().Assembly.FullName, GetType().FullName);
+            inDomain.Run(test);
+            return true;
+        }
+
+        public void Run(string test)
+        {
+            try
+            {
+                GetType().GetMethod(test).Invoke(this, null);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw new Exception(ex.InnerException.ToString());
+            }
+        }
 
         public GuiTests()
         {
@@ -32,17 +63,40 @@ namespace AimTests
             MMApplication app = new MMApplication("Aim", aim.GetName().Version.ToString(), new ResourceManager("MMAim.Resources.Resources", aim), "Translation", args);
             VersionChangerForm form = new VersionChangerForm();
             ExceptionDispatchInfo failure = null;
-            form.Shown += delegate
+            Timer answerNo = null;
+            // The job starts once OnShown has finished (it adds the Settings items last); the
+            // loading it does pumps messages, so an earlier start would run in its middle.
+            WhenShown(f => f == form && Field<object>(form, "menuKeepSettings") != null, f =>
             {
                 form.BeginInvoke(new MethodInvoker(delegate
                 {
                     try { job(form); }
                     catch (Exception ex) { failure = ExceptionDispatchInfo.Capture(ex); }
-                    WhenShown(IsMessageBox, box => Click(box, "No"));
+                    answerNo = WhenShown(IsMessageBox, box => Click(box, "No"));
                     form.Close();
+                    if (!form.IsDisposed)
+                    {
+                        if (failure == null)
+                            failure = ExceptionDispatchInfo.Capture(new Exception("The window did not close: " + LastLogMessage(form)));
+                        Application.ExitThread();
+                    }
                 }));
+            });
+            // A window left waiting (an unanswered dialog) fails the test instead of hanging it.
+            Timer watchdog = new Timer();
+            watchdog.Interval = 60000;
+            watchdog.Tick += delegate
+            {
+                watchdog.Stop();
+                failure = ExceptionDispatchInfo.Capture(new TimeoutException("Still open: " +
+                    string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'"))));
+                Application.ExitThread();
             };
+            watchdog.Start();
             app.Run(form);
+            watchdog.Dispose();
+            if (answerNo != null)
+                answerNo.Dispose();
             if (failure != null)
                 failure.Throw();
         }
@@ -51,7 +105,7 @@ namespace AimTests
         /// Acts on the next visible form that matches, from a timer of the running message loop
         /// (the only way into a modal dialog's loop).
         /// </summary>
-        static void WhenShown(Func<Form, bool> match, Action<Form> act)
+        static Timer WhenShown(Func<Form, bool> match, Action<Form> act)
         {
             Timer timer = new Timer();
             timer.Interval = 50;
@@ -64,6 +118,7 @@ namespace AimTests
                 act(found);
             };
             timer.Start();
+            return timer;
         }
 
         static bool IsMessageBox(Form form)
@@ -108,6 +163,8 @@ namespace AimTests
         [Fact]
         public void GuiStartShowsTheExpiryNoticeAndStops()
         {
+            if (InOwnDomain())
+                return;
             string notice = null;
             WhenShown(IsMessageBox, box => { notice = MessageBoxText(box); Click(box, "OK"); });
             MMApplication.RunApplication("Aim", typeof(VersionChangerForm), typeof(VersionChangerForm).Assembly, new string[0]);
@@ -118,6 +175,8 @@ namespace AimTests
         [Fact]
         public void WindowOpensWithItsMenusLogPaneAndStatus()
         {
+            if (InOwnDomain())
+                return;
             RunWindow(form =>
             {
                 Assert.Equal(new[] { "File", "Action", "Settings", "Help" }, form.MMMenuStrip.Items.OfType<ToolStripMenuItem>().Select(i => i.Text));
@@ -126,6 +185,354 @@ namespace AimTests
                 Assert.NotNull(Menu(form, "Help", "About..."));
                 Assert.Equal("Ready", form.StatusBarMessage);
                 Assert.Equal("AIM", form.Text);
+            });
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static void Call(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+        }
+
+        static void Drop(VersionChangerForm form, params string[] paths)
+        {
+            DataObject data = new DataObject(DataFormats.FileDrop, paths);
+            Call(form, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+        }
+
+        static VersionChangerMappingControl Value(VersionChangerForm form, string id)
+        {
+            return All(form).OfType<VersionChangerMappingControl>().First(c => (string)c.Tag == id);
+        }
+
+        static void SetValue(VersionChangerForm form, string id, string value)
+        {
+            VersionChangerMappingControl control = Value(form, id);
+            control.Controls.OfType<CheckBox>().Single().Checked = true;
+            control.Text = value;
+        }
+
+        static ListViewItem Item(VersionChangerForm form, string projectFile)
+        {
+            return form.listView.Items.Cast<VersionFile>().Single(i => i.projectFileInfo.FullName == projectFile);
+        }
+
+        static string LastLogMessage(VersionChangerForm form)
+        {
+            return All(form).OfType<MMMessagesListView>().Single().GetLastMessage().Message;
+        }
+
+        /// <summary>
+        /// Types the name into a file dialog and presses its button.
+        /// </summary>
+        static Timer FileDialog(string fileName, string button)
+        {
+            return WhenShown(f => f.GetType().Name == "DialogForm", f =>
+            {
+                if (fileName != null)
+                    All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+                Click(f, button);
+            });
+        }
+
+        [Fact]
+        public void NewSelectionShowsOneValueControlPerActivatedMapping()
+        {
+            if (InOwnDomain())
+                return;
+            RunWindow(form =>
+            {
+                form.Mappings.Find("Culture").Activated = false;
+                Menu(form, "File", "New selection").PerformClick();
+                Assert.Equal(new[] { "FileVersion", "ProductVersion", "Company", "Configuration", "Copyright", "Culture", "Description", "Product", "Title", "Trademark" },
+                    All(form).OfType<VersionChangerMappingControl>().Select(c => (string)c.Tag));
+                Assert.Equal("AIM", form.Text);
+            });
+        }
+
+        [Fact]
+        public void AddScanAndDropListProjectsAndLogThoseWithoutVersionInformation()
+        {
+            if (InOwnDomain())
+                return;
+            string noVersion = Path.Combine(projects.Root, "none", "y.csproj");
+            Directory.CreateDirectory(Path.GetDirectoryName(noVersion));
+            File.WriteAllText(noVersion, "<Project></Project>");
+            RunWindow(form =>
+            {
+                FileDialog(projects.CsProject, "Open");
+                Menu(form, "Action", "Add items...").PerformClick();
+                Assert.Single(form.listView.Items);
+
+                form.Mappings.VersionChangerRootDir = projects.Root;
+                FileDialog(null, "OK");
+                Menu(form, "Action", "Scan for items...").PerformClick();
+                Assert.Equal(3, form.listView.Items.Count);
+                Item(form, projects.VbProject).Checked = true;
+                Assert.Equal("Checked 1 out of 3 item(s)", form.listView.Columns[0].Text);
+
+                WhenShown(IsMessageBox, box => Click(box, "No"));
+                Menu(form, "File", "New selection").PerformClick();
+                Drop(form, projects.CppProject, noVersion);
+                Assert.Single(form.listView.Items);
+                Assert.Equal("Unable to locate version information file", LastLogMessage(form));
+            });
+        }
+
+        [Fact]
+        public void ValueControlSetsItsMappingAndEditsItsFormatWithTheCheckedItemAsExample()
+        {
+            if (InOwnDomain())
+                return;
+            RunWindow(form =>
+            {
+                Drop(form, projects.Root);
+                Item(form, projects.CppProject).Checked = true;
+                SetValue(form, "FileVersion", "3.0.0.0");
+                Assert.True(form.Mappings.Find("FileVersion").Enabled);
+                Assert.Equal("3.0.0.0", form.Mappings.Find("FileVersion").Value);
+
+                string preview = null;
+                WhenShown(f => f is MMTextBoxFormaterForm, f =>
+                {
+                    Assert.Equal("3.0.0.0", ((MMTextBoxFormaterForm)f).TextBox.Text);
+                    ((MMTextBoxFormaterForm)f).TextBox.Text = "[%ProductVersion%]";
+                    preview = All(f).OfType<Label>().Single().Text;
+                    Click(f, "OK");
+                });
+                Click(Value(form, "FileVersion"), "...");
+                Assert.Equal("1.0.0.1", preview);
+                Assert.Equal("[%ProductVersion%]", form.Mappings.Find("FileVersion").Value);
+            });
+        }
+
+        [Fact]
+        public void HoveringAnItemShowsItsVersionLinesWithTheNewValues()
+        {
+            if (InOwnDomain())
+                return;
+            RunWindow(form =>
+            {
+                Drop(form, projects.Root);
+                ListViewItem item = Item(form, projects.CsProject);
+                item.Checked = true;
+                SetValue(form, "FileVersion", "2.0.0.0");
+                SetValue(form, "Company", "ACME");
+                Menu(form, "Settings", "Add all missing entries").PerformClick();
+                System.Drawing.Rectangle r = form.listView.GetItemRect(item.Index);
+                Call(form.listView, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, r.X + 5, r.Y + 2, 0));
+                string tip = (string)Field<ToolTip>(form, "listViewToolTip").Tag;
+                Assert.StartsWith(projects.CsInfo, tip);
+                Assert.Contains("[assembly: AssemblyFileVersion<u>(\"2.0.0.0\")</u>]", tip);
+                Assert.Contains("<u>[assembly: AssemblyCompany(\"ACME\")]</u>", tip);
+            });
+        }
+
+        [Fact]
+        public void UpdateRewritesCheckedProjectsWithBackupsReadOnlyRuleAndMissingEntries()
+        {
+            if (InOwnDomain())
+                return;
+            string vbBefore = File.ReadAllText(projects.VbInfo);
+            string rcBefore = File.ReadAllText(projects.Rc);
+            File.SetAttributes(projects.VbInfo, FileAttributes.ReadOnly);
+            try
+            {
+                RunWindow(form =>
+                {
+                    Drop(form, projects.Root);
+                    Item(form, projects.CsProject).Checked = true;
+                    Item(form, projects.VbProject).Checked = true;
+                    SetValue(form, "FileVersion", "4.0.0.0");
+                    Menu(form, "Settings", "Create backup files").PerformClick();
+                    Menu(form, "Action", "Update checked items...").PerformClick();
+                    Assert.Contains("AssemblyFileVersion(\"4.0.0.0\")", File.ReadAllText(projects.CsInfo));
+                    Assert.Contains("AssemblyFileVersion(\"1.0.0.0\")", File.ReadAllText(projects.CsInfo + ".bak"));
+                    Assert.Equal(vbBefore, File.ReadAllText(projects.VbInfo));
+                    Assert.Equal(rcBefore, File.ReadAllText(projects.Rc));
+
+                    Menu(form, "Settings", "Modify read only files").PerformClick();
+                    Menu(form, "Action", "Update checked items...").PerformClick();
+                    Assert.Equal(vbBefore, File.ReadAllText(projects.VbInfo));
+                    Menu(form, "Settings", "Add all missing entries").PerformClick();
+                    Menu(form, "Action", "Update checked items...").PerformClick();
+                    Assert.Contains("<Assembly: AssemblyFileVersion(\"4.0.0.0\")>", File.ReadAllText(projects.VbInfo));
+                    Assert.True(File.GetAttributes(projects.VbInfo).HasFlag(FileAttributes.ReadOnly));
+                });
+            }
+            finally
+            {
+                File.SetAttributes(projects.VbInfo, FileAttributes.Normal);
+            }
+        }
+
+        [Fact]
+        public void SelectionSavesAndOpensAgainWithItsTitle()
+        {
+            if (InOwnDomain())
+                return;
+            string selection = Path.Combine(projects.Root, "s.aimsel");
+            RunWindow(form =>
+            {
+                Drop(form, projects.Root);
+                Item(form, projects.CsProject).Checked = true;
+                SetValue(form, "FileVersion", "6.0.0.0");
+                Menu(form, "Settings", "Create backup files").PerformClick();
+                FileDialog(selection, "Save");
+                Menu(form, "File", "Save selection as...").PerformClick();
+                Assert.Equal("AIM: 's.aimsel'", form.Text);
+                Value(form, "FileVersion").Text = "6.0.0.1";
+                Assert.Equal("AIM: 's.aimsel'*", form.Text);
+                Menu(form, "File", "Save selection").PerformClick();
+                Assert.Equal("AIM: 's.aimsel'", form.Text);
+            });
+            RunWindow(form =>
+            {
+                Assert.Equal("AIM: 's.aimsel'", form.Text);
+                Assert.Equal("6.0.0.1", Value(form, "FileVersion").Text);
+                Assert.Equal(3, form.listView.Items.Count);
+                Assert.True(Item(form, projects.CsProject).Checked);
+                Assert.Single(form.listView.CheckedItems);
+                Assert.True(Menu(form, "Settings", "Create backup files").Checked);
+            }, selection);
+            RunWindow(form =>
+            {
+                // The session remembered from the last run counts as unsaved.
+                WhenShown(IsMessageBox, box => Click(box, "No"));
+                FileDialog(selection, "Open");
+                Menu(form, "File", "Open selection...").PerformClick();
+                Assert.Equal("AIM: 's.aimsel'", form.Text);
+                Assert.Equal("6.0.0.1", Value(form, "FileVersion").Text);
+            });
+        }
+
+        [Fact]
+        public void MappingsDialogValidatesRowsAddsAMappingAndResets()
+        {
+            if (InOwnDomain())
+                return;
+            RunWindow(form =>
+            {
+                WhenShown(f => f is VersionChangerMappingsForm, f =>
+                {
+                    Func<string, MMTextBox> row = name => All(f).OfType<MMTextBox>().Single(c => c.Name == name);
+                    Button ok = All(f).OfType<Button>().Single(b => b.Text == "OK");
+                    Assert.Equal(new[] { "FileVersion", "AssemblyFileVersion", "AssemblyFileVersion", "FileVersion" },
+                        new[] { row("Id0").Text, row("cs0").Text, row("vb0").Text, row("cp0").Text });
+                    Assert.True(ok.Enabled);
+                    foreach (string wrong in new[] { "ProductVersion", "yyyy", "PATH", "", "1st" })
+                    {
+                        row("Id0").Text = wrong;
+                        Assert.False(ok.Enabled, wrong);
+                    }
+                    row("Id0").Text = "FileVersion";
+                    row("cs0").Text = "Bogus";
+                    Assert.False(ok.Enabled);
+                    Click(f, "Reset to default");
+                    Assert.Equal("AssemblyFileVersion", row("cs0").Text);
+                    Assert.True(ok.Enabled);
+                    ((MMCheckBoxTextBox)row("Id10")).Checked = true;
+                    row("Id10").Text = "Build";
+                    row("cs10").Text = "AssemblyTitle";
+                    Assert.NotNull(row("Id11"));
+                    Click(f, "OK");
+                });
+                Menu(form, "Settings", "Mappings...").PerformClick();
+                Assert.Equal("AssemblyTitle", form.Mappings.Find("Build").CsharpEntry.mask);
+                Assert.NotNull(Value(form, "Build"));
+            });
+        }
+
+        [Fact]
+        public void RememberedSessionIsRestoredOnTheNextStart()
+        {
+            if (InOwnDomain())
+                return;
+            RunWindow(form =>
+            {
+                Assert.True(Menu(form, "Settings", "Remember current selection").Checked);
+                Drop(form, projects.Root);
+                SetValue(form, "FileVersion", "6.1.0.0");
+            });
+            RunWindow(form =>
+            {
+                Assert.Equal(3, form.listView.Items.Count);
+                Assert.Equal("6.1.0.0", Value(form, "FileVersion").Text);
+                Menu(form, "Settings", "Remember current selection").PerformClick();
+                Assert.False(Menu(form, "Settings", "Remember current selection").Checked);
+            });
+            RunWindow(form => Assert.Empty(form.listView.Items));
+        }
+
+        [Fact]
+        public void HelpShowsInstructionsAndAbout()
+        {
+            if (InOwnDomain())
+                return;
+            // The instructions are read beside the running program: here that is the test host.
+            string besideProgram = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "aim.rtf");
+            bool copied = !File.Exists(besideProgram);
+            if (copied)
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "aim.rtf"), besideProgram);
+            try
+            {
+                ShowInstructionsAndAbout();
+            }
+            finally
+            {
+                if (copied)
+                    File.Delete(besideProgram);
+            }
+        }
+
+        void ShowInstructionsAndAbout()
+        {
+            RunWindow(form =>
+            {
+                Menu(form, "Help", "Instructions...").PerformClick();
+                MMInstructionsDialog instructions = Application.OpenForms.OfType<MMInstructionsDialog>().Single();
+                Assert.Contains("Application Information Manager", All(instructions).OfType<RichTextBox>().Single().Text);
+                instructions.Close();
+                string about = null;
+                WhenShown(f => f is MMAboutDialog, f => { about = string.Join("|", All(f).Select(c => c.Text)); Click(f, "OK"); });
+                Menu(form, "Help", "About...").PerformClick();
+                Assert.Contains("|AIM|", about);
+                Assert.Contains(typeof(VersionChangerForm).Assembly.GetName().Version.ToString(), about);
+                Assert.Contains(MilaVia.Types.MMConst.MME_x_p_Dt.ToShortDateString(), about);
+            });
+        }
+
+        [Fact]
+        public void ContextMenuLogPaneAndClosingWithUnsavedChanges()
+        {
+            if (InOwnDomain())
+                return;
+            RunWindow(form =>
+            {
+                Drop(form, projects.Root);
+                ToolStripItemCollection context = form.listView.ContextMenuStrip.Items;
+                context.OfType<ToolStripMenuItem>().Single(i => i.Text == "Select all").PerformClick();
+                Assert.Equal(3, form.listView.SelectedItems.Count);
+                form.listView.Items[0].Selected = false;
+                context.OfType<ToolStripMenuItem>().Single(i => i.Text == "Remove item(s)").PerformClick();
+                Assert.Single(form.listView.Items);
+
+                MMMessagesListView log = All(form).OfType<MMMessagesListView>().Single();
+                MMApplication.DoAddLogMessage("Test", "a logged line", MilaVia.Types.MMLogMessageType.Info);
+                log.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Copy all rows").PerformClick();
+                Assert.Contains("a logged line", Clipboard.GetText());
+                log.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Clear").PerformClick();
+                Assert.Equal(0, log.VirtualListSize);
+
+                string question = null;
+                WhenShown(IsMessageBox, box => { question = MessageBoxText(box); Click(box, "Cancel"); });
+                form.Close();
+                Assert.Contains("Do you want to save the current changes?", question);
+                Assert.True(form.Visible);
             });
         }
     }
