@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -534,6 +535,52 @@ namespace AimTests
                 Assert.Contains("Do you want to save the current changes?", question);
                 Assert.True(form.Visible);
             });
+        }
+
+        class TranslationResources : ResourceManager
+        {
+            public override object GetObject(string name)
+            {
+                return name != "Translation" ? null :
+                    "<Translation><Text><Value>Hello</Value><English>Hello</English><Deutsch>Hallo</Deutsch></Text>" +
+                    "<Text><Value>Tip</Value><English>Tip</English><Deutsch>Hinweis</Deutsch></Text></Translation>";
+            }
+        }
+
+        [Fact]
+        public void TranslationSwitchesOpenFormsAndListsItsTexts()
+        {
+            if (InOwnDomain())
+                return;
+            MMApplication app = new MMApplication("AimTests", "1.0", new TranslationResources(), "Translation", new string[0]);
+            Assert.Equal(new[] { "English", "Deutsch" }, app.Languages);
+            using (Form form = new Form())
+            {
+                Button button = new Button();
+                button.Text = "Hello";
+                ToolStrip strip = new ToolStrip();
+                ToolStripButton tool = new ToolStripButton("x");
+                tool.ToolTipText = "Tip";
+                strip.Items.Add(tool);
+                form.Controls.Add(button);
+                form.Controls.Add(strip);
+                form.Show();
+                app.Language = "Deutsch";
+                Assert.Equal("Deutsch", app.Language);
+                Assert.Equal(new[] { "Hallo", "Hinweis" }, new[] { button.Text, tool.ToolTipText });
+                app.Language = "English";
+                Assert.Equal("Hello", button.Text);
+
+                DataTable texts = null;
+                WhenShown(f => f is MMTranslationForm, f =>
+                {
+                    texts = ((MMTranslationForm)f).Translation;
+                    WhenShown(IsMessageBox, box => Click(box, "OK"));
+                    Click(f, "Cancel");
+                });
+                app.ShowTranslationForm();
+                Assert.Contains("Hello", texts.Rows.Cast<DataRow>().Select(r => r[0]));
+            }
         }
     }
 }

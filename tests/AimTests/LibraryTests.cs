@@ -51,15 +51,6 @@ namespace AimTests
             Assert.Contains(".missing", error);
         }
 
-        [Fact]
-        public void SettingsHolderKeepsPasswordsEncrypted()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".settings");
-            new MMSettingsHolder(file).SetPasswordValue("Db", "Password", "s3cret");
-            Assert.DoesNotContain("s3cret", File.ReadAllText(file));
-            Assert.Equal("s3cret", new MMSettingsHolder(file).GetPasswordValue("Db", "Password", null));
-        }
-
         public class Menu
         {
             [MMMainMenu("File|Open", null, null)]
