@@ -363,6 +363,15 @@ namespace AimTests
                     Menu(form, "Action", "Update checked items...").PerformClick();
                     Assert.Contains("<Assembly: AssemblyFileVersion(\"4.0.0.0\")>", File.ReadAllText(projects.VbInfo));
                     Assert.True(File.GetAttributes(projects.VbInfo).HasFlag(FileAttributes.ReadOnly));
+
+                    // Cancel in the wait dialog stops the update before the next project.
+                    Item(form, projects.CppProject).Checked = true;
+                    Value(form, "FileVersion").Text = "5.0.0.0";
+                    Timer cancel = WhenShown(f => f is MMPleaseWaitDialog, f => Click(f, "Cancel"));
+                    cancel.Interval = 1;
+                    Menu(form, "Action", "Update checked items...").PerformClick();
+                    cancel.Dispose();
+                    Assert.InRange(new[] { projects.CsInfo, projects.VbInfo, projects.Rc }.Count(f => File.ReadAllText(f).Contains("5.0.0.0")), 1, 2);
                 });
             }
             finally
