@@ -15,6 +15,7 @@ namespace AlbeFen
         private const string OPTIONS_KEY = "Options";
         private const string PROJECTS_KEY = "Projects";
         private const string MAPPING_KEY = "Mapping";
+        private static readonly MappingEntryKind[] SavedKinds = { MappingEntryKind.csharpEntry, MappingEntryKind.vbEntry, MappingEntryKind.cppEntry };
         private List<string> _selectedFiles = new List<string>();
 
         public bool CreateNonExistingEntries { get; set; }
@@ -42,7 +43,7 @@ namespace AlbeFen
         /// </summary>
         public void CreateDefaultMappings()
         {
-            RemoveAll(delegate (MMStringFormater m) { return m is VersionChangerMapping; });
+            RemoveAll(IsMapping);
             AddVersionMapping("FileVersion", "AssemblyFileVersion", "FileVersion", "FILEVERSION");
             AddVersionMapping("ProductVersion", "AssemblyVersion", "ProductVersion", "PRODUCTVERSION");
             AddStringMapping("Company", "AssemblyCompany", "CompanyName");
@@ -66,6 +67,11 @@ namespace AlbeFen
         {
             Add(new VersionChangerMapping(id, new csharpStringEntry(assemblyMask), new vbStringEntry(assemblyMask),
                 cppMask == null ? null : new CppStringEntry(cppMask)));
+        }
+
+        private static bool IsMapping(MMStringFormater formater)
+        {
+            return formater is VersionChangerMapping;
         }
 
         public VersionChangerMapping Find(string name)
@@ -106,8 +112,7 @@ namespace AlbeFen
         public void SaveToSettings(IMMSettingsHolder settings)
         {
             int count = 0;
-            VersionChangerMapping mapping;
-            while ((mapping = GetMappingAt(count)) != null)
+            foreach (VersionChangerMapping mapping in FindAll(IsMapping))
             {
                 string key = MAPPING_KEY + count++;
                 settings.SetStringValue(key, "Id", mapping.Name);
@@ -115,7 +120,7 @@ namespace AlbeFen
                 settings.SetBoolValue(key, "Enabled", mapping.Enabled);
                 settings.SetStringValue(key, "Value", mapping.Value);
                 settings.SetBoolValue(key, "ReadOnly", mapping.ReadOnly);
-                foreach (MappingEntryKind kind in new MappingEntryKind[] { MappingEntryKind.csharpEntry, MappingEntryKind.vbEntry, MappingEntryKind.cppEntry })
+                foreach (MappingEntryKind kind in SavedKinds)
                 {
                     VersionEntry entry = mapping.GetEntry(kind);
                     SaveEntry(settings, key, kind.ToString(), entry);
@@ -157,7 +162,7 @@ namespace AlbeFen
             int count = settings.GetIntValue(MAPPING_KEY, "Count", -1);
             if (count < 0)
                 return false;
-            RemoveAll(delegate (MMStringFormater m) { return m is VersionChangerMapping; });
+            RemoveAll(IsMapping);
             for (int i = 0; i < count; i++)
             {
                 string key = MAPPING_KEY + i;
@@ -166,7 +171,7 @@ namespace AlbeFen
                 mapping.Enabled = settings.GetBoolValue(key, "Enabled", false);
                 mapping.Value = settings.GetStringValue(key, "Value", "");
                 mapping.ReadOnly = settings.GetBoolValue(key, "ReadOnly", false);
-                foreach (MappingEntryKind kind in new MappingEntryKind[] { MappingEntryKind.csharpEntry, MappingEntryKind.vbEntry, MappingEntryKind.cppEntry })
+                foreach (MappingEntryKind kind in SavedKinds)
                 {
                     VersionEntry entry = LoadEntry(settings, key, kind.ToString());
                     if (entry != null)
