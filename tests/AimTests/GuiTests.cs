@@ -7,6 +7,7 @@ using System.Resources;
 using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using AlbeFen;
+using MilaVia.Classes;
 using MilaVia.Dialogs;
 using Xunit;
 
@@ -63,6 +64,10 @@ namespace AimTests
             Assembly aim = typeof(VersionChangerForm).Assembly;
             MMApplication app = new MMApplication("Aim", aim.GetName().Version.ToString(), new ResourceManager("MMAim.Resources.Resources", aim), "Translation", args);
             VersionChangerForm form = new VersionChangerForm();
+            // The rest of RunApplication's start after its expiry check.
+            if (MMWin32.SetProp(form.Handle, "Aim", (int)form.Handle) == 0)
+                throw new ApplicationException("Could not set AppID.");
+            Application.EnableVisualStyles();
             ExceptionDispatchInfo failure = null;
             Timer answerNo = null;
             // The job starts once OnShown has finished (it adds the Settings items last); the
