@@ -148,6 +148,7 @@ namespace MilaVia.Dialogs
             {
                 swLogFile.Close();
                 swLogFile.Dispose();
+                swLogFile = null;
             }
         }
 
@@ -364,7 +365,7 @@ namespace MilaVia.Dialogs
 
             if (_IsConsoleOpen)
             {
-                // Warning prints yellow, Message white and any other type red. The previous colour
+                // Warning prints yellow, Info white and any other type red. The previous colour
                 // is restored afterwards.
                 ConsoleColor sccolor = Console.ForegroundColor;
                 if (messageType == MMLogMessageType.Warning)

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using AlbeFen;
 using MilaVia.Classes;
+using MilaVia.Dialogs;
+using MilaVia.Types;
 using Xunit;
 
 namespace AimTests
@@ -115,6 +117,11 @@ namespace AimTests
             string log = Path.Combine(projects.Root, "out.txt");
             RunAim("-path", projects.Root, "-FileVersion", "1.2.3.4", "-log", log);
             Assert.Contains("3 projects updated.", File.ReadAllText(log));
+            // A message after the log file is closed neither throws nor lands in it.
+            MMApplication.OpenLogFile(log);
+            MMApplication.CloseLogFile();
+            MMApplication.DoAddLogMessage("Late", "after close", MMLogMessageType.Info);
+            Assert.DoesNotContain("after close", File.ReadAllText(log));
         }
 
         [Theory]

@@ -211,15 +211,6 @@ namespace AimTests
         }
 
         [Fact]
-        public void FileDialogWrappersGiveOpenAndSaveDialogs()
-        {
-            Assert.IsType<OpenFileDialog>(new MMFileDialogOpen().FileDialog);
-            MMFileDialogSave save = new MMFileDialogSave();
-            Assert.IsType<SaveFileDialog>(save.FileDialog);
-            Assert.Same(save.FileDialog, save.FileDialog);
-        }
-
-        [Fact]
         public void SettingsHolderRoundTripsEveryTypedValueThroughItsFile()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".settings");

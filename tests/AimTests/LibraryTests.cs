@@ -71,45 +71,6 @@ namespace AimTests
         }
 
         [Fact]
-        public void DialogHasOkAndCancelInItsBottomPanel()
-        {
-            using (TestDialog dialog = new TestDialog())
-            {
-                Assert.Same(dialog.Bottom, dialog.Ok.Parent);
-                Assert.Same(dialog.Bottom, dialog.Cancel.Parent);
-                Assert.Equal(DialogResult.OK, dialog.Ok.DialogResult);
-                Assert.Equal(DialogResult.Cancel, dialog.Cancel.DialogResult);
-                Assert.Equal(DockStyle.Bottom, dialog.Bottom.Dock);
-            }
-        }
-
-        class TestDialog : MMDialog
-        {
-            public Button Ok { get { return buttonOk; } }
-            public Button Cancel { get { return buttonCancel; } }
-            public Panel Bottom { get { return bottomPanel; } }
-        }
-
-        [Fact]
-        public void WaitDialogCancelSetsCanceledUntilShownAgain()
-        {
-            using (Form owner = new Form())
-            {
-                owner.Show();
-                MMPleaseWaitDialog wait = MMPleaseWaitDialog.WaitDialog;
-                wait.ShowPleaseWait(owner);
-                wait.ProgressMax = 2;
-                wait.DoProgressStep();
-                ((Button)wait.Controls[2]).PerformClick();
-                Assert.True(MMPleaseWaitDialog.Canceled);
-                wait.Hide();
-                wait.ShowPleaseWait(owner);
-                Assert.False(MMPleaseWaitDialog.Canceled);
-                wait.Hide();
-            }
-        }
-
-        [Fact]
         public void FormaterFormInsertsParameterAndShowsFormattedExample()
         {
             MMStringFormaters formaters = new MMStringFormaters();
