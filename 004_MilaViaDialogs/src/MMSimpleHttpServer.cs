@@ -122,14 +122,12 @@ namespace MilaVia.Dialogs
 
         private string ReadClientRequest()
         {
-            // Only one Read is made, so the request must arrive within that single receive. The
-            // whole buffer is decoded, so unfilled bytes become '\0' characters at the end of the
-            // text.
+            // Only one Read is made, so the request must arrive within that single receive.
             Byte[] ba = new byte[tcpClient.ReceiveBufferSize];
             //Read Byte from the network stream
-            InStream.Read(ba, 0, tcpClient.ReceiveBufferSize);
+            int count = InStream.Read(ba, 0, tcpClient.ReceiveBufferSize);
             //Decode the data sent from the client.
-            string retData = System.Text.Encoding.UTF8.GetString(ba);
+            string retData = System.Text.Encoding.UTF8.GetString(ba, 0, count);
             return retData;
         }
 
@@ -237,12 +235,10 @@ namespace MilaVia.Dialogs
         private void ParsePostData(string retData, MMWebInterface.HttpParameters parameters)
         {
             string[] s1 = null;
-            // Splitting on '\r' and '\n' as separate characters makes each CRLF two separators
-            // with an empty piece between them. With a limit of 22, index 21 holds everything
-            // after the 21st separator, which is where the body is expected. A request with fewer
-            // pieces throws here, and the caller logs it.
-            s1 = retData.Split("\r\n".ToCharArray(), 22);
-            retData = s1[21].Trim();
+            // The body is what follows the first empty line. A request without one throws here,
+            // and the caller logs it.
+            s1 = retData.Split(new string[] { "\r\n\r\n" }, 2, StringSplitOptions.None);
+            retData = s1[1].Trim();
             s1 = null;
             // Pairs are split off one at a time from the left. A pair without '=' throws on s2[1].
             while (retData.IndexOf("&") != -1)

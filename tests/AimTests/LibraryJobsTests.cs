@@ -22,6 +22,8 @@ namespace AimTests
         {
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
+                // A request the server does not answer fails instead of waiting for ever.
+                client.ReceiveTimeout = 10000;
                 byte[] data = Encoding.UTF8.GetBytes(request);
                 client.GetStream().Write(data, 0, data.Length);
                 return new StreamReader(client.GetStream()).ReadToEnd();
@@ -49,10 +51,10 @@ namespace AimTests
                 Thread.Sleep(500);
                 string answer = Request(port, "GET /page?a=1&b=x%20y HTTP/1.1\r\nHost: localhost\r\n\r\n");
                 Assert.Contains("<p>page page</p>", answer);
-                // A browser's form post: the request line, nine header lines, a blank line, the body.
-                string headers = string.Concat(Enumerable.Range(1, 8).Select(i => "X-Header-" + i + ": " + i + "\r\n"));
-                Request(port, "POST /form HTTP/1.1\r\nHost: localhost\r\n" + headers + "\r\nc=3&d=z+w");
-                Assert.Equal(new[] { "page:a=1,b=x y", "form:c=3,d=z w" }, received);
+                // A form post as curl sends it: the request line, a few header lines, a blank line, the body.
+                Request(port, "POST /form HTTP/1.1\r\nHost: localhost\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: 9\r\n\r\nc=3&d=z+w");
+                // Ordinal: the default comparison would pass trailing '\0' characters.
+                Assert.Equal(new[] { "page:a=1,b=x y", "form:c=3,d=z w" }, received, StringComparer.Ordinal);
             }
             finally
             {
