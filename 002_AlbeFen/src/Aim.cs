@@ -471,12 +471,13 @@ namespace AlbeFen
             List<string> checkList = new List<string>();
             string filename = versionFileInfo.FullName;
             StreamReader sr = new StreamReader(filename, System.Text.Encoding.Default);
-            Encoding originalEncoding = sr.CurrentEncoding;
+            Encoding originalEncoding;
             StringBuilder sb = new StringBuilder();
             string new_line;
 
             bool endReached = false;                                          
             bool startReached = false;                                          
+          try { 
             while ((new_line = sr.ReadLine()) != null)
             {
                 string readLine = new_line;
@@ -514,7 +515,11 @@ namespace AlbeFen
             {
                 AddMissingEntries(checkList, false, sb);
             }
+            // The reader knows a byte-order mark only after the first read.
+            originalEncoding = sr.CurrentEncoding;
+          } finally { 
             sr.Close();
+          }
             // The reader is closed before the write because the same file is overwritten.
             File.WriteAllText(filename, sb.ToString(), originalEncoding);
             return true;
@@ -750,6 +755,7 @@ namespace AlbeFen
         public override string GetValueFromLine(string line) // Assembly etc
         {
             string TAG = assemblyOpeningString + this.mask;
+            line = line.Trim();
             if (!line.StartsWith(assemblyOpeningString)) return null;
             line = line.Remove(0, assemblyOpeningString.Length);
             line = line.Trim();

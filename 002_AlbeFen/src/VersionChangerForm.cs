@@ -227,6 +227,7 @@ namespace AlbeFen
                 AssignMappingsToForm(_mappings);
                 UpdateControls(true);
             }
+            mappings.Dispose();
         }
 
         public bool RememberCurrentSession
@@ -251,18 +252,21 @@ namespace AlbeFen
         {
             _mappings.ModifyReadOnlyFiles = !_mappings.ModifyReadOnlyFiles;
             menuModifyReadOnlyFiles.Checked = _mappings.ModifyReadOnlyFiles;
+            UpdateControls(true);
         }
 
         public void DoCreateBackupFiles(object sender, EventArgs e)
         {
             _mappings.MakeBackupFiles = !_mappings.MakeBackupFiles;
             menuCreateBackupFiles.Checked = _mappings.MakeBackupFiles;
+            UpdateControls(true);
         }
 
         public void DoCreateNonExistingEntries(object sender, EventArgs e)
         {
             _mappings.CreateNonExistingEntries = !_mappings.CreateNonExistingEntries;
             menuCreateNonExistingEntries.Checked = _mappings.CreateNonExistingEntries;
+            UpdateControls(true);
         }
 
         // Help menu listing
@@ -741,6 +745,7 @@ namespace AlbeFen
                     mapControl.Text = tbff.TextBox.Text;
                     UpdateControls(true);
                 }
+                tbff.Dispose();
             }
         }
 

@@ -241,7 +241,12 @@ namespace AlbeFen
             while (i < sender.Controls.Count)
             {
                 if (sender.Controls[i] is IMMControl || sender.Controls[i] is MMCheckBoxTextBox)
+                {
+                    // A removed row is disposed, so its window handle goes with it.
+                    Control row = sender.Controls[i];
                     sender.Controls.RemoveAt(i);
+                    row.Dispose();
+                }
                 else i++;
             }
         }

@@ -41,9 +41,11 @@ namespace AlbeFen
             {
                 error = null;
                 // No file is touched if the backup fails, so the original is never left changed
-                // without a copy.
+                // without a copy, and a cleared ReadOnly is set back.
                 if(!MMIO.CreateBackupFile(item.versionFileInfo.FullName,ref error))
                 {
+                    if(bWasReadOnly)
+                        File.SetAttributes(item.versionFileInfo.FullName,attrs | FileAttributes.ReadOnly);
                     MMApplication.DoAddLogMessage("VersionChanger",error,MMLogMessageType.Error);
                     return;
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using AlbeFen;
 using MilaVia.Classes;
 using MilaVia.Dialogs;
@@ -65,6 +66,8 @@ namespace AimTests
         [Fact]
         public void PathUpdatesCsharpVbAndCppProjects()
         {
+            // A .rc file saved as UTF-16 stays UTF-16.
+            File.WriteAllText(projects.Rc, File.ReadAllText(projects.Rc), System.Text.Encoding.Unicode);
             string output = RunAim("-path", projects.Root, "-FileVersion", "1.2.3.4", "-ProductVersion", "1.2.0.0", "-log", "console");
             Assert.Contains("Successfully updated file '" + projects.Rc + "'", output);
             Assert.Contains("3 projects updated.", output);
@@ -76,6 +79,7 @@ namespace AimTests
             Assert.Contains("PRODUCTVERSION 1,2,0,0", rc);
             Assert.Contains("VALUE \"FileVersion\", \"1.2.3.4\"", rc);
             Assert.Contains("VALUE \"ProductVersion\", \"1.2.0.0\"", rc);
+            Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(projects.Rc).Take(2));
         }
 
         [Fact]
