@@ -31,12 +31,14 @@ namespace MilaVia.Types
             y = a;
         }
         /// <summary>
-        /// Only quarter turns without a flip swap the sides; any other value, including 180 degrees
-        /// and all flipped types, leaves the size unchanged.
+        /// Only quarter turns swap the sides, with or without a flip (Rotate90FlipY is the same
+        /// value as Rotate270FlipX); any other value, including 180 degrees, leaves the size
+        /// unchanged.
         /// </summary>
         public void RotateRight(RotateFlipType rotationType)
         {
-            if ((rotationType == RotateFlipType.Rotate90FlipNone) || (rotationType == RotateFlipType.Rotate270FlipNone))
+            if ((rotationType == RotateFlipType.Rotate90FlipNone) || (rotationType == RotateFlipType.Rotate270FlipNone) ||
+                (rotationType == RotateFlipType.Rotate90FlipX) || (rotationType == RotateFlipType.Rotate270FlipX))
             {
                 float a = x;
                 x = y;

@@ -637,11 +637,13 @@ namespace MilaVia.Classes
         /// <param name="key"></param>
         public void DeleteKey(String key)
         {
-            // The key is used without KeyPrefix, unlike the get and set methods. The file is not
-            // rewritten here, so the removal is saved only on the next set.
-            DataTable settings = _data.Tables[key];
+            // The key takes KeyPrefix, as in the get and set methods, and the file is rewritten.
+            DataTable settings = GetSettingsDataTable(key, false);
             if (settings != null)
+            {
                 _data.Tables.Remove(settings);
+                _data.WriteXml(_settingsPath);
+            }
         }
 
         #region MEMBERS TO HANDLE OBJECTS
@@ -667,13 +669,13 @@ namespace MilaVia.Classes
             if (tp == typeof(List<String>))
             {
                 List<String> res = new List<String>();
-                // The list branch ignores the default's contents and falls back to an empty list.
-                String[] values = GetStringTableValue(Key, Caption, res.ToArray());
+                // Nothing stored gives a copy of the default's contents.
+                String[] values = GetStringTableValue(Key, Caption, ((List<String>)DefaultValue).ToArray());
                 res.Clear();
                 res.AddRange(values);
                 return res;
             }
-            // Any other type gives null, which LoadProperites then assigns to the property.
+            // Any other type gives null, which LoadProperites then leaves unassigned.
             return null;
         }
         public void SetObjectValue(String Key, String Caption, Object Value)
@@ -724,9 +726,10 @@ namespace MilaVia.Classes
                 // The property's current value is both the default and the type selector for the
                 // lookup.
                 Object value = settings.GetObjectValue(Key, pi.Name, pi.GetValue(sender, null));
-                // Every public property is assigned, including those whose type GetObjectValue
-                // maps to null. A property without a setter makes SetValue throw.
-                pi.SetValue(sender, value, null);
+                // Only writable properties of a supported type are assigned; GetObjectValue maps
+                // any other type to null.
+                if (pi.CanWrite && value != null)
+                    pi.SetValue(sender, value, null);
             }
         }
         #endregion

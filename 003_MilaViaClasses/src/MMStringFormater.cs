@@ -694,8 +694,9 @@ namespace MilaVia.Classes
             if (!String.IsNullOrEmpty(filterIgnorStr))
             {
                 Int32 iStrIDX = formatedString.IndexOf(filterIgnorStr);
+                // The ignored text and the text it was found by are both removed from the input.
                 if (iStrIDX >= 0)
-                    formatedString = formatedString.Remove(0, iStrIDX);
+                    formatedString = formatedString.Remove(0, iStrIDX + filterIgnorStr.Length);
                 else
                 {
                     errorMessage = "Problem decoding string. Parameter for ignore flag '" +
@@ -732,6 +733,11 @@ namespace MilaVia.Classes
                     {
                         //Extract parameter
                         Int32 endPos = format.IndexOf(MMStringFormater.StringParameterEnd);
+                        if (endPos < 0)
+                        {
+                            errorMessage = "Problem decoding string. Parameter end '" + MMStringFormater.StringParameterEnd + "' not found in <" + format + ">";
+                            return null;
+                        }
                         // The same 2-character marker rule as in FormatString gives the bare name.
                         String paramName = format.Substring(
                             MMStringFormater.StringParameterBegin.Length,
@@ -801,10 +807,16 @@ namespace MilaVia.Classes
                     else
                     {
                         // Each literal format character consumes one input character without
-                        // checking that they are equal.
+                        // checking that they are equal. A required one past the end of the input
+                        // stops parsing with null and an error message.
+                        if ((formatedString.Length == 0) && (!nextOptional))
+                        {
+                            errorMessage = "Problem decoding string. Text ended before <" + format + ">";
+                            return null;
+                        }
                         format = format.Remove(0, 1);
                         //format could have rn optionaL chars, not part of formatedString
-                        if ((formatedString.Length != 0) || (!nextOptional))
+                        if (formatedString.Length != 0)
                             formatedString = formatedString.Remove(0, 1);
                     }
                 }

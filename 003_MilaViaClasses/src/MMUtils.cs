@@ -103,7 +103,7 @@ namespace MilaVia.Classes
 		{
 			if (img != null)
 			{
-				String path = Path.GetDirectoryName(imagePath);
+				String path = Path.GetDirectoryName(Path.GetFullPath(imagePath));
 				if (MMUtils.CheckOrCreateDirectory(path))
 				{
 					img.Save(imagePath, ImageFormat.Bmp);
@@ -221,12 +221,14 @@ namespace MilaVia.Classes
 			else if (value == null)
 			{
 				root.DeleteValue(Key, false);
+				root.Close();
 				return;
 			}
 
 			if (root != null)
 			{
-				root.SetValue(Key, value);
+				if (value != null)
+					root.SetValue(Key, value);
 				root.Close();
 			}
 		}
@@ -275,6 +277,8 @@ namespace MilaVia.Classes
 			if (font == null)
 				font = lbl.Font;
 			SizeF size = graphics.MeasureString(text, font);
+			graphics.Dispose();
+			lbl.Dispose();
 			return (new Size(Convert.ToInt32(size.Width), Convert.ToInt32(size.Height)));
 		}
 
@@ -292,6 +296,8 @@ namespace MilaVia.Classes
 					totalSize.Width = size.Width;
 				totalSize.Height += size.Height;
 			}
+			graphics.Dispose();
+			lbl.Dispose();
 			return (new Size(Convert.ToInt32(totalSize.Width), Convert.ToInt32(totalSize.Height)));
 		}
 
@@ -332,6 +338,8 @@ namespace MilaVia.Classes
 					modified = true;
 				}
 			}
+			g.Dispose();
+			lb.Dispose();
 			return (resultText);
 		}
 

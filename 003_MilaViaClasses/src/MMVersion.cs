@@ -17,9 +17,10 @@ namespace MilaVia.Classes
 			string[] sVersion1a = sVersion1.Split('.');
 			string[] sVersion2a = sVersion2.Split('.');
 
-			for (int i = 0; i < sVersion1a.Length; i++)
+			// A missing part counts as -1 on either side, so "1.2" is less than "1.2.0".
+			for (int i = 0; i < Math.Max(sVersion1a.Length, sVersion2a.Length); i++)
 			{
-				int i1 = MMUtils.GetAsInt(sVersion1a[i], -1);
+				int i1 = i < sVersion1a.Length ? MMUtils.GetAsInt(sVersion1a[i], -1) : -1;
 				int i2;
 				if (i < sVersion2a.Length)
 				{

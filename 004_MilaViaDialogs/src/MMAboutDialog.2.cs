@@ -69,6 +69,7 @@ namespace MilaVia.Dialogs
             dlg.StartPosition = startPosition;
 
             dlg.ShowDialog();
+            dlg.Dispose();
         }
 
         public MMAboutDialog()
@@ -83,9 +84,8 @@ namespace MilaVia.Dialogs
 
         private void ContactLabelLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            // The label texts are joined unencoded, so a name with '&' or '?' changes the mailto
-            // query.
-            string str = "mailto:" + contactLabel.Text + "?" + "subject=" + applicationLabel.Text + "&" + "cc=contact@vendor.example";
+            // The subject is escaped, so a name with '&' or '?' keeps the mailto query intact.
+            string str = "mailto:" + contactLabel.Text + "?" + "subject=" + Uri.EscapeDataString(applicationLabel.Text) + "&" + "cc=contact@vendor.example";
 
             Process pr = new Process();
             pr.StartInfo.FileName = str;
@@ -94,6 +94,7 @@ namespace MilaVia.Dialogs
             pr.StartInfo.UseShellExecute = true; 
             pr.StartInfo.RedirectStandardOutput = false;
             pr.Start();
+            pr.Dispose();
         }
 
         private void WwwLabelLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -105,6 +106,7 @@ namespace MilaVia.Dialogs
             pr.StartInfo.UseShellExecute = true; 
             pr.StartInfo.RedirectStandardOutput = false;
             pr.Start();
+            pr.Dispose();
         }
 
 

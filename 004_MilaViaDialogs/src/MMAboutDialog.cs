@@ -104,6 +104,7 @@ namespace MilaVia.Dialogs
 			dlg.Text = MMApplication.DoTranslate("About") + " " + dlg.applicationLabel.Text + "...";
 			dlg.StartPosition = startPosition;
 			dlg.ShowDialog();
+			dlg.Dispose();
 		}
 
 		public MMAboutDialog()
@@ -118,12 +119,13 @@ namespace MilaVia.Dialogs
 		{
 			// The contact text becomes a mailto link with the application name as the subject. The
 			// shell opens it in the default mail handler.
-			string sCmd = "mailto:" + contactLabel.Text + "?subject=" + applicationLabel.Text + "&cc=contact@vendor.example" ;
+			string sCmd = "mailto:" + contactLabel.Text + "?subject=" + Uri.EscapeDataString(applicationLabel.Text) + "&cc=contact@vendor.example" ;
 			Process process = new System.Diagnostics.Process();
 			process.StartInfo.FileName = sCmd;
 			process.StartInfo.UseShellExecute = true;
 			process.StartInfo.RedirectStandardOutput = false;
 			process.Start();
+			process.Dispose();
 		}
 
 		/// <summary>
@@ -137,6 +139,7 @@ namespace MilaVia.Dialogs
 			process.StartInfo.UseShellExecute = true;
 			process.StartInfo.RedirectStandardOutput = false;
 			process.Start();
+			process.Dispose();
 		}
 
 		private void wwwLabelLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

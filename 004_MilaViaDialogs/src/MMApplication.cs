@@ -32,7 +32,8 @@ namespace MilaVia.Dialogs
             IntPtr lpData = Marshal.StringToHGlobalAnsi(message);
             MMWin32.COPYDATASTRUCT cds;
             cds.dwData = IntPtr.Zero;
-            cds.cbData = Environment.CommandLine.Length;
+            // The ANSI bytes of the message and its terminating zero.
+            cds.cbData = Encoding.Default.GetByteCount(message) + 1;
             cds.lpData = lpData;
             MMWin32.SendMessage(hWnd, MMWin32.WM_COPYDATA, 0, ref cds);
 

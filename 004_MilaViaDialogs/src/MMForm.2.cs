@@ -453,10 +453,10 @@ namespace MilaVia.Dialogs
                     break;
 
                 case MMWin32.WM_SYSCOMMAND:
-                    // The upper bound uses <=, so BASE + MAX is also accepted. Example: three
-                    // languages give IDs 1002 to 1004, yet 1005 also passes this check.
+                    // Three languages give IDs 1002 to 1004, so the upper bound BASE + MAX is
+                    // excluded.
                     if ((int)m.WParam >= IDM_LANGUAGE_BASE &&
-                        (int)m.WParam <= IDM_LANGUAGE_BASE + IDM_LANGUAGE_BASE_MAX)
+                        (int)m.WParam < IDM_LANGUAGE_BASE + IDM_LANGUAGE_BASE_MAX)
                     {
                         MMApplication.SetLanguage(MMApplication.GetLanguages()[(int)m.WParam - IDM_LANGUAGE_BASE]);
 

@@ -583,7 +583,7 @@ namespace MilaVia.Dialogs
 				// order as GetLanguages(), so the id minus the base is the index of the chosen
 				// language. With three languages the ids are 1002, 1003 and 1004, and 1003 selects
 				// index 1.
-				if (m.WParam.ToInt32() >= IDM_LANGUAGE_BASE && m.WParam.ToInt32() <= IDM_LANGUAGE_BASE + IDM_LANGUAGE_BASE_MAX)
+				if (m.WParam.ToInt32() >= IDM_LANGUAGE_BASE && m.WParam.ToInt32() < IDM_LANGUAGE_BASE + IDM_LANGUAGE_BASE_MAX)
 				{
 					// menu language
 					MMApplication.SetLanguage(MMApplication.GetLanguages()[m.WParam.ToInt32() - IDM_LANGUAGE_BASE]);

@@ -130,7 +130,7 @@ namespace MilaVia.Dialogs
 
 		/// <summary>
 		/// bIn guards against re-entry while the state is being changed. The event fires only for a
-		/// control that has become checked, not for one being unchecked.
+		/// control that has become checked; one being unchecked unselects the item.
 		/// </summary>
 		protected virtual void InternalStateChanged(object sender, EventArgs e)
 		{
@@ -144,6 +144,8 @@ namespace MilaVia.Dialogs
 					if (OnStateChanged != null)
 						OnStateChanged(sender, e);
 				}
+				else
+					ItemControls.Selected = false;
 			}
 			finally
 			{
@@ -182,9 +184,8 @@ namespace MilaVia.Dialogs
 		{
 			get
 			{
-				// Matching by exact type means this finds only a control whose runtime type is
-				// exactly ToolStripItem.
-				return ItemControls.FindControlByType(typeof(ToolStripItem)) as ToolStripItem;
+				// Matching is by exact type, and the ToolStripItem made here is a ToolStripMenuItem.
+				return ItemControls.FindControlByType(typeof(ToolStripMenuItem)) as ToolStripItem;
 			}
 		}
 

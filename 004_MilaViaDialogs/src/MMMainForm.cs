@@ -384,8 +384,9 @@ namespace MilaVia.Dialogs
 		{
 			base.OnTranslate();
 
-			// mainStatusButton must already exist. That holds only after MainStatusBar has been
-			// created.
+			// mainStatusButton exists only after MainStatusBar has been created.
+			if (mainStatusButton == null)
+				return;
 			if (LogViewVisible == true)
 			{
 				mainStatusButton.ToolTipText = Translate("Click here to hide messages log");
@@ -648,7 +649,8 @@ namespace MilaVia.Dialogs
 				MainSplitContainer.SplitterDistance = ClientRectangle.Height - 120;
 				if (LogViewVisible)
 				{
-					mainStatusButton.Checked = true;
+					if (mainStatusButton != null)
+						mainStatusButton.Checked = true;
 				}
 				else
 				{
@@ -923,8 +925,9 @@ namespace MilaVia.Dialogs
 							listView.VirtualListSize = _MessageCount;
 						}
 						catch { }
-						if (listView.Visible) listView.Refresh();
 					}
+					// Refreshed on every change, also when a full buffer keeps its count.
+					if (listView.Visible) listView.Refresh();
 					_changed = false;
 				}
 			}
@@ -1101,8 +1104,10 @@ namespace MilaVia.Dialogs
 		public new void Clear()
 		{
 			// The ListView's own items are cleared, and then the backing container is cleared and
-			// the view refreshed.
-			base.Clear();
+			// the view refreshed. In virtual mode the items are the container's, and the columns
+			// stay.
+			if (!VirtualMode)
+				base.Clear();
 			DoClear(this, null);
 		}
 

@@ -40,15 +40,15 @@ namespace MilaVia.Dialogs
         }
 
         /// <summary>
-        /// Matches by prefix with '&amp;' mnemonics ignored, so "Fi" finds "&amp;File". The first
-        /// match in collection order wins. Every item must be an MMToolStripMenuItem, or the
-        /// foreach cast throws.
+        /// Matches the whole caption with '&amp;' mnemonics ignored, so "File" finds "&amp;File".
+        /// A separator ("-") never matches, so each one is added. The first match in collection
+        /// order wins. Every item must be an MMToolStripMenuItem, or the foreach cast throws.
         /// </summary>
         private static MMToolStripMenuItem FindMenuItem(ToolStripItemCollection items, string menuCaption)
         {
             foreach (MMToolStripMenuItem m in items)
             {
-                if (m.Text.Replace("&", "").StartsWith( menuCaption.Replace("&", "")))
+                if (menuCaption != "-" && m.Text.Replace("&", "") == menuCaption.Replace("&", ""))
                 {
                     return m;
                 }

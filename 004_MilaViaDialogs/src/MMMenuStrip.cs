@@ -67,9 +67,9 @@ namespace MilaVia.Dialogs
             foreach (object o in items)
             {
                 MMToolStripMenuItem mi = o as MMToolStripMenuItem;
-                // Matching is by prefix and ignores '&', so "File" also finds "&File Manager".
-                // Items that are not MMToolStripMenuItem are skipped.
-                if (mi != null && mi.Text.Replace("&", "").StartsWith(menuCaption.Replace("&", "")))
+                // Matching is by the whole caption and ignores '&', so "File" finds "&File" but not
+                // "&File Manager". Items that are not MMToolStripMenuItem are skipped.
+                if (mi != null && mi.Text.Replace("&", "") == menuCaption.Replace("&", ""))
                     return mi;
             }
             return null;

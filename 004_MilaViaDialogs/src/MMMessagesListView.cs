@@ -202,14 +202,13 @@ namespace MilaVia.Dialogs
             {
                 if (_changed)
                 {
-                    // VirtualListSize is only assigned when the count differs, which avoids a
-                    // refresh when a full buffer takes another message and its size stays the
-                    // same.
+                    // VirtualListSize is only assigned when the count differs. The view is
+                    // refreshed on every change, also when a full buffer keeps its count.
                     if (_MessageCount != listView.VirtualListSize)
                     {
                         listView.VirtualListSize = _MessageCount;
-                        listView.Refresh();
                     }
+                    listView.Refresh();
                     _changed = false;
                 }
             }
@@ -383,12 +382,14 @@ namespace MilaVia.Dialogs
         }
 
         /// <summary>
-        /// Clears the ListView's own items and columns, then empties the container. UpdateListView
-        /// does not recreate the columns, because VirtualMode is already set.
+        /// Clears the ListView's own items and columns, then empties the container. In virtual mode
+        /// the items are the container's, and the columns stay, since UpdateListView would not
+        /// create them again.
         /// </summary>
         public new void Clear()
         {
-            base.Clear();
+            if (!VirtualMode)
+                base.Clear();
             DoClear(this, null);
         }
                

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace MilaVia.Dialogs
@@ -66,8 +67,8 @@ namespace MilaVia.Dialogs
                         if (ShouldStop) return;
                     }
 
-                    // A failure while handling one request is logged, and the loop goes on to the
-                    // next client.
+                    // A failure while handling one request is logged, its connection is closed, and
+                    // the loop goes on to the next client.
                     try
                     {
                         tcpClient = tl.AcceptTcpClient();
@@ -108,6 +109,7 @@ namespace MilaVia.Dialogs
                     }
                     catch (Exception ex)
                     {
+                        tcpClient.Close();
                         MMApplication.DoAddLogMessage("HttpInterface", ex.Message, MilaVia.Types.MMLogMessageType.Error);
                     }
                 }
@@ -122,23 +124,39 @@ namespace MilaVia.Dialogs
 
         private string ReadClientRequest()
         {
-            // Only one Read is made, so the request must arrive within that single receive.
+            // A request that gives a Content-Length is read until its blank line and that many
+            // body bytes have come, since the body may arrive in a later packet.
             Byte[] ba = new byte[tcpClient.ReceiveBufferSize];
-            //Read Byte from the network stream
-            int count = InStream.Read(ba, 0, tcpClient.ReceiveBufferSize);
-            //Decode the data sent from the client.
-            string retData = System.Text.Encoding.UTF8.GetString(ba, 0, count);
+            System.IO.MemoryStream received = new System.IO.MemoryStream();
+            string retData;
+            bool more;
+            do
+            {
+                //Read Byte from the network stream
+                int count = InStream.Read(ba, 0, tcpClient.ReceiveBufferSize);
+                received.Write(ba, 0, count);
+                //Decode the data sent from the client.
+                retData = System.Text.Encoding.UTF8.GetString(received.ToArray());
+                int headerEnd = retData.IndexOf("\r\n\r\n");
+                Match length = Regex.Match(headerEnd < 0 ? retData : retData.Substring(0, headerEnd), "\r\nContent-Length:[ \t]*(\\d+)", RegexOptions.IgnoreCase);
+                more = count > 0 && length.Success && (headerEnd < 0 ||
+                    received.Length - System.Text.Encoding.UTF8.GetByteCount(retData.Substring(0, headerEnd + 4)) < long.Parse(length.Groups[1].Value));
+            }
+            while (more);
             return retData;
         }
 
         /// <summary>
-        /// The content is the whole reply, and the connection is closed after one write, so each
-        /// request needs its own connection.
+        /// The content follows a status line and headers, and the connection is closed after the
+        /// reply, so each request needs its own connection.
         /// </summary>
         private void SendToBrowser(String content)
         {
             //Convert the message string to a byte array.
             Byte[] ba = System.Text.Encoding.UTF8.GetBytes(content.ToCharArray());
+            Byte[] header = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html; charset=UTF-8\r\nContent-Length: " +
+                ba.Length + "\r\nConnection: close\r\n\r\n");
+            OutStream.Write(header, 0, header.Length);
             //Write the byte array to the network stream
             OutStream.Write(ba, 0, ba.Length);
             //Close the client connection
@@ -155,7 +173,8 @@ namespace MilaVia.Dialogs
         /// 
         private string ParseFileName(string retData)
         {
-            // The '?' test covers the whole request, headers included, not only the request line.
+            // Only the request line is looked at, so a '?' in a header does not count.
+            retData = retData.Split("\r\n".ToCharArray(), 2)[0];
             if (retData.IndexOf('?') != -1)
             {
                 // Takes the text between the first '/' and the next '?' or space: "GET
@@ -209,14 +228,15 @@ namespace MilaVia.Dialogs
         private void ParseData(string retData, string fname)
         {
             MMWebInterface.HttpParameters parameters = new MMWebInterface.HttpParameters();
-            // The word POST anywhere in the request, not only as the method, selects the body
-            // parser.
-            if (retData.IndexOf("POST") != -1)
+            // The method POST selects the body parser, and a '?' in the request line the query
+            // parser; the headers are not looked at.
+            string requestLine = retData.Split("\r\n".ToCharArray(), 2)[0];
+            if (requestLine.StartsWith("POST"))
             {
                 ParsePostData(retData, parameters);
 
             }
-            else if (retData.IndexOf("?") != -1)
+            else if (requestLine.IndexOf("?") != -1)
             {
                 ParseGetData(retData, parameters);
             }
@@ -240,12 +260,13 @@ namespace MilaVia.Dialogs
             s1 = retData.Split(new string[] { "\r\n\r\n" }, 2, StringSplitOptions.None);
             retData = s1[1].Trim();
             s1 = null;
-            // Pairs are split off one at a time from the left. A pair without '=' throws on s2[1].
+            // Pairs are split off one at a time from the left. A pair without '=' is skipped.
             while (retData.IndexOf("&") != -1)
             {
                 s1 = retData.Split("&".ToCharArray(), 2);
                 string[] s2 = s1[0].Split("=".ToCharArray(), 2);
-                parameters.Add(s2[0], Html2String(s2[1]));
+                if (s2.Length > 1)
+                    parameters.Add(s2[0], Html2String(s2[1]));
                 retData = s1[1];
             }
             if (!String.IsNullOrEmpty(retData))
@@ -277,7 +298,8 @@ namespace MilaVia.Dialogs
             {
                 s1 = retData.Split("&".ToCharArray(), 2);
                 string[] s2 = s1[0].Split("=".ToCharArray(), 2);
-                parameters.Add(s2[0], Html2String(s2[1]));
+                if (s2.Length > 1)
+                    parameters.Add(s2[0], Html2String(s2[1]));
                 retData = s1[1];
                 pC += 1;
             }
@@ -306,17 +328,18 @@ namespace MilaVia.Dialogs
                 // is.
                 if (str[counter] == '%' && str.Length > counter + 2)
                 {
-                    string tempStr = System.Convert.ToString(str[counter + 1]) + System.Convert.ToString(str[counter + 2]);
-                    // Non-hex digits make int.Parse throw, which ends handling of the whole
-                    // request.
-                    int s = int.Parse(tempStr, System.Globalization.NumberStyles.HexNumber);
-                    // Each escaped byte becomes the character with the same code point: %41 gives
-                    // 'A' and %E9 gives 'é'. %C2 produces no character.
-                    if (tempStr != "C2")
+                    // A run of escaped bytes is decoded as UTF-8: %41 gives 'A' and %C3%A9 gives
+                    // 'é'.
+                    System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
+                    while (str.Length > counter + 2 && str[counter] == '%')
                     {
-                        strt += char.ConvertFromUtf32(s);
+                        string tempStr = System.Convert.ToString(str[counter + 1]) + System.Convert.ToString(str[counter + 2]);
+                        // Non-hex digits make byte.Parse throw, which ends handling of the whole
+                        // request.
+                        bytes.Add(byte.Parse(tempStr, System.Globalization.NumberStyles.HexNumber));
+                        counter += 3;
                     }
-                    counter += 3;
+                    strt += System.Text.Encoding.UTF8.GetString(bytes.ToArray());
                 }
                 else if (str[counter] == '+')
                 {

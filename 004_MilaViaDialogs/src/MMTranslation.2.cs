@@ -167,9 +167,9 @@ namespace MilaVia.Dialogs
             }
             else
             {
-                // Opens a fixed file path in append mode for every object translation. The file is
-                // not written to in the code shown.
-                sw = new StreamWriter("C:\\Translate.txt", true);
+                // Opens a file in the temporary folder in append mode for every object translation.
+                // The file is not written to in the code shown.
+                sw = new StreamWriter(Path.Combine(Path.GetTempPath(), "Translate.txt"), true);
                 al.Clear();
                 TranslateObject(sender);
                 sw.Close();
@@ -299,6 +299,7 @@ namespace MilaVia.Dialogs
             // shows translation window
             MMTranslationForm dlg = new MMTranslationForm(this);
             dlg.ShowDialog();
+            dlg.Dispose();
         }
 
         public void FillDataTable(ref System.Data.DataTable dt)
@@ -318,6 +319,9 @@ namespace MilaVia.Dialogs
                     DataRow[] strs = _translationSet.Tables[0].Select(desc + " = '" + (StringID ?? string.Empty).Replace("'", "''") + "'");
                     if (strs.Length > 0)
                     {
+                        // Reading Language first loads the language index from the registry.
+                        if (language == -1 && Language == null)
+                            return null;
                         return MMUtils.GetAsString(strs[0][language + 1]);
                     }
                 }
@@ -393,7 +397,7 @@ namespace MilaVia.Dialogs
                         dt.Columns.Add("Value");
                         dt.Columns.Add("English");
                         dt.Columns.Add("Polski");
-                        dt.Columns.Add("Include");
+                        dt.Columns.Add("Include", typeof(bool));
 
                         translation.FillDataTable(ref dt);
                     }
@@ -427,8 +431,8 @@ namespace MilaVia.Dialogs
         // saves the changes if any
         private void ButtonOkClick(object sender, EventArgs e)
         {
-            /* persist the table */
-            ds.WriteXml(GetDataSetLocation());
+            /* persist the table, with the schema, so a column with no value is read back */
+            ds.WriteXml(GetDataSetLocation(), XmlWriteMode.WriteSchema);
 
             /* fill resource*/
             DataSet ds1 = new DataSet();

@@ -213,6 +213,7 @@ namespace MilaVia.Dialogs
         {
             MMTranslationForm tf = new MMTranslationForm(this);
             tf.ShowDialog();
+            tf.Dispose();
         }
 
         public void FillDataTable(ref DataTable dt)

@@ -72,8 +72,9 @@ namespace MilaVia.Dialogs
                         dt.Columns.Add("English");
                         dt.Columns.Add("Polski");
                         // Include must stay last. ButtonOkClick treats the last column as the flag
-                        // and leaves it out of the exported table.
-                        dt.Columns.Add("Include");//na koncu zawsze flaga include
+                        // and leaves it out of the exported table. It is a true/false column, so the
+                        // grid takes no other value.
+                        dt.Columns.Add("Include", typeof(bool));//na koncu zawsze flaga include
 
                         translation.FillDataTable(ref dt);
                     }
@@ -107,8 +108,9 @@ namespace MilaVia.Dialogs
         /// </summary>
         private void ButtonOkClick(object sender, EventArgs e)
         {
-            // save Xml
-            ds.WriteXml(GetDataSetLocation());
+            // save Xml, with the schema, so a column with no value yet and the type of Include
+            // are read back
+            ds.WriteXml(GetDataSetLocation(), XmlWriteMode.WriteSchema);
             // przepisywanie do dataset bez deleted rows
             DataSet xmlDataSet = new DataSet();
             DataTable newDt = xmlDataSet.Tables.Add("Translation");
@@ -118,8 +120,7 @@ namespace MilaVia.Dialogs
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 bool include = false;
-                // A null Include counts as not included. Text other than True or False makes
-                // Convert.ToBoolean throw.
+                // A null Include counts as not included.
                 if (!dr.IsNull(includeColumnName))
                     include = Convert.ToBoolean(dr[includeColumnName]);
                 if (include)

@@ -71,14 +71,15 @@ namespace MilaVia.Dialogs
                     httpThread = new Thread(new ThreadStart(MMSimpleHttpServer.StartWebInterface));
                     httpThread.Start();
                 }
-                // Stopping only raises ShouldStop and drops the reference without joining the
-                // thread. HttpStarted therefore reads false at once.
+                // Stopping raises ShouldStop and waits for the thread to end (it checks the flag
+                // once a second), so a start that follows cannot clear the flag before it is seen.
                 if (!value && httpThread != null)
                 {
                     lock (MMSimpleHttpServer.ShouldStopFlag)
                     {
                         MMSimpleHttpServer.ShouldStop = true;
                     }
+                    httpThread.Join();
                     httpThread = null;
                 }
             }

@@ -189,6 +189,8 @@ namespace AimTests
                 Assert.NotNull(Menu(form, "Settings", "Remember current selection"));
                 Assert.NotNull(Menu(form, "Settings", "Create backup files"));
                 Assert.NotNull(Menu(form, "Help", "About..."));
+                // A caption that begins an existing one is an item of its own.
+                Assert.NotSame(Menu(form, "File", "Save selection"), form.MMMenuStrip.AddMenuItem("File|Save", null, null, null));
                 Assert.Equal("Ready", form.StatusBarMessage);
                 Assert.Equal("AIM", form.Text);
             });
@@ -542,6 +544,9 @@ namespace AimTests
                 Assert.Contains("a logged line", Clipboard.GetText());
                 log.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Clear").PerformClick();
                 Assert.Equal(0, log.VirtualListSize);
+                log.Clear();
+                MMApplication.DoAddLogMessage("Test", "after clear", MilaVia.Types.MMLogMessageType.Info);
+                Assert.Equal(3, log.Columns.Count);
 
                 string question = null;
                 WhenShown(IsMessageBox, box => { question = MessageBoxText(box); Click(box, "Cancel"); });
@@ -549,6 +554,28 @@ namespace AimTests
                 Assert.Contains("Do you want to save the current changes?", question);
                 Assert.True(form.Visible);
             });
+        }
+
+        class NoStatusBarForm : MMMainForm
+        {
+            protected override bool IsStatusBarVisible() { return false; }
+        }
+
+        [Fact]
+        public void MainFormWithoutStatusBarShows()
+        {
+            if (InOwnDomain())
+                return;
+            MMApplication app = new MMApplication("AimTests", "1.0", new TranslationResources(), "Translation", new string[0]);
+            Exception failure = null;
+            Application.ThreadException += (sender, e) => failure = e.Exception;
+            using (NoStatusBarForm form = new NoStatusBarForm())
+            {
+                form.Width = 800;
+                form.Show();
+                Application.DoEvents();
+                Assert.Null(failure);
+            }
         }
 
         class TranslationResources : ResourceManager
@@ -594,6 +621,8 @@ namespace AimTests
                 });
                 app.ShowTranslationForm();
                 Assert.Contains("Hello", texts.Rows.Cast<DataRow>().Select(r => r[0]));
+                // Include takes true or false only.
+                Assert.ThrowsAny<ArgumentException>(() => texts.Rows[0]["Include"] = "yes");
             }
         }
     }

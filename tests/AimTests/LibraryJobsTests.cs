@@ -18,14 +18,21 @@ namespace AimTests
 {
     public class LibraryJobsTests
     {
-        static string Request(int port, string request)
+        /// <summary>
+        /// Sends the request, each piece after a pause, and reads the reply.
+        /// </summary>
+        static string Request(int port, params string[] pieces)
         {
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
                 // A request the server does not answer fails instead of waiting for ever.
                 client.ReceiveTimeout = 10000;
-                byte[] data = Encoding.UTF8.GetBytes(request);
-                client.GetStream().Write(data, 0, data.Length);
+                foreach (string piece in pieces)
+                {
+                    byte[] data = Encoding.UTF8.GetBytes(piece);
+                    client.GetStream().Write(data, 0, data.Length);
+                    Thread.Sleep(200);
+                }
                 return new StreamReader(client.GetStream()).ReadToEnd();
             }
         }
@@ -49,19 +56,31 @@ namespace AimTests
             try
             {
                 Thread.Sleep(500);
-                string answer = Request(port, "GET /page?a=1&b=x%20y HTTP/1.1\r\nHost: localhost\r\n\r\n");
+                string answer = Request(port, "GET /page?a=1&b=x%20y&c=%C3%A9 HTTP/1.1\r\nHost: localhost\r\n\r\n");
+                Assert.StartsWith("HTTP/1.1 200 OK\r\n", answer);
                 Assert.Contains("<p>page page</p>", answer);
                 // A form post as curl sends it: the request line, a few header lines, a blank line, the body.
                 Request(port, "POST /form HTTP/1.1\r\nHost: localhost\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: 9\r\n\r\nc=3&d=z+w");
+                // The body in a packet of its own.
+                Request(port, "POST /late HTTP/1.1\r\nHost: localhost\r\nContent-Length: 3\r\n\r\n", "e=5");
+                // A '?' in a header is no query.
+                Assert.Contains("<p>page plain</p>", Request(port, "GET /plain HTTP/1.1\r\nReferer: http://localhost/page?a=1\r\n\r\n"));
                 // Ordinal: the default comparison would pass trailing '\0' characters.
-                Assert.Equal(new[] { "page:a=1,b=x y", "form:c=3,d=z w" }, received, StringComparer.Ordinal);
+                Assert.Equal(new[] { "page:a=1,b=x y,c=\u00e9", "form:c=3,d=z w", "late:e=5" }, received, StringComparer.Ordinal);
+                // A request that cannot be read is logged and its connection closed.
+                Assert.Equal("", Request(port, "nonsense\r\n\r\n"));
+
+                // Stopped and started again at once, one server answers and then stops.
+                MMWebInterface.HttpStarted = false;
+                MMWebInterface.HttpStarted = true;
+                Thread.Sleep(500);
+                Assert.Contains("<p>page again</p>", Request(port, "GET /again HTTP/1.1\r\n\r\n"));
             }
             finally
             {
                 MMWebInterface.HttpStarted = false;
             }
             Assert.False(MMWebInterface.HttpStarted);
-            Thread.Sleep(2500);
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
         }
 
@@ -209,6 +228,10 @@ namespace AimTests
                 Assert.Same(first, items.Selected);
                 Assert.False(second.RadioButtonControl.Checked);
                 Assert.Equal(3, changed);
+                // Clicking the checked entry takes its check, and the selection with it.
+                menu.DropDownItems[0].PerformClick();
+                Assert.False(((ToolStripMenuItem)menu.DropDownItems[0]).Checked);
+                Assert.Null(items.Selected);
             }
         }
 
@@ -237,10 +260,11 @@ namespace AimTests
             settings.SetColor("K", "c", Color.Red);
             settings.SetObjectValue("K", "o", 5);
             settings.SetStringValue("Gone", "x", "y");
-            settings.DeleteKey("Plug_Gone");
             settings.SetStringValue("K", "removed", "z");
             settings.SetStringValue("K", "removed", null);
             Assert.True(settings.TestWrite("K", "probe", "1"));
+            // Deleting takes the prefix and is written at once.
+            settings.DeleteKey("Gone");
 
             IMMSettingsHolder loaded = new MMSettingsHolder(file);
             loaded.KeyPrefix = "Plug";
@@ -258,9 +282,27 @@ namespace AimTests
             Assert.Equal("pw", loaded.GetPasswordValue("K", "p", null));
             Assert.Equal(Color.Red.ToArgb(), loaded.GetColor("K", "c", Color.Blue).ToArgb());
             Assert.Equal(5, loaded.GetObjectValue("K", "o", 0));
+            Assert.Equal(new[] { "kept" }, (List<string>)loaded.GetObjectValue("K", "none", new List<string> { "kept" }));
             Assert.Equal("default", loaded.GetStringValue("Gone", "x", "default"));
             Assert.Equal("default", loaded.GetStringValue("K", "removed", "default"));
             Assert.DoesNotContain(">pw<", File.ReadAllText(file));
+
+            // Properties round-trip; a read-only one and one of another type are left as they are.
+            Holder saved = new Holder { Name = "n", Count = 3 };
+            MMSettingsHolder.SaveProperites("P", saved, settings);
+            Holder restored = new Holder();
+            MMSettingsHolder.LoadProperites("P", restored, settings);
+            Assert.Equal("n", restored.Name);
+            Assert.Equal(3, restored.Count);
+            Assert.Equal(new DateTime(2000, 1, 1), restored.Stamp);
+        }
+
+        public class Holder
+        {
+            public string Name { get; set; } = "";
+            public int Count { get; set; }
+            public string Fixed { get { return "fixed"; } }
+            public DateTime Stamp { get; set; } = new DateTime(2000, 1, 1);
         }
 
         [Fact]
@@ -289,7 +331,7 @@ namespace AimTests
             MMStringFormaters formaters = new MMStringFormaters();
             formaters.Add(new MMStringFormater("CODE", "", null, MMStringFormaters.Strip3LetterCode));
             formaters.Add(new MMStringFormater("NUM", "", null, MMStringFormaters.Strip2DigitValue));
-            string format = "[%IGNORE%]ID:\nID:[%CODE%]-[%OPTIONAL%][%NUM%]";
+            string format = "[%IGNORE%]ID:\n[%CODE%]-[%OPTIONAL%][%NUM%]";
             string error;
             Func<IList<MMStringFormaterValue>, string> text = values => string.Join(",", values.Select(v => v.parameterName + "=" + v.parameterValue));
             Assert.Equal("CODE=ABC,NUM=42", text(formaters.ParseString(format, "noise ID:ABC-42", out error)));
@@ -298,6 +340,8 @@ namespace AimTests
             Assert.Contains("'ID:' not found", error);
             Assert.Null(formaters.ParseString("[%CODE%]", "12", out error));
             Assert.Contains("CODE", error);
+            Assert.Null(formaters.ParseString("[%CODE%]-x", "ABC", out error));
+            Assert.Contains("ended before", error);
         }
 
         [Fact]
@@ -306,6 +350,7 @@ namespace AimTests
             Assert.True(MMVersion.CompareVersions("1.10.0.0", "1.9.0.0") > 0);
             Assert.True(MMVersion.CompareVersions(null, "0.0.0.1") < 0);
             Assert.Equal(0, MMVersion.CompareVersions("2.0.0.0", "2.0.0.0"));
+            Assert.True(MMVersion.CompareVersions("1.2", "1.2.0") < 0);
             Assert.True(MMVersion.ValidVersionNumber("1.2.3.4"));
             Assert.False(MMVersion.ValidVersionNumber("1.2.3"));
             Assert.False(MMVersion.ValidVersionNumber("1.x.3.4"));
