@@ -519,7 +519,6 @@ namespace MilaVia.Classes
             // DefaultValue must not be null, because ToArray is called on it. The result is always
             // a new list.
             String[] values = GetStringTableValue(Key, Caption, DefaultValue.ToArray());
-            res.Clear();
             res.AddRange(values);
             return res;
         }
@@ -593,12 +592,10 @@ namespace MilaVia.Classes
                 StringWriter sw = new StringWriter();
                 // The table is saved as its XML text in a single string setting.
                 value.WriteXml(sw);
-                StringBuilder sb = sw.GetStringBuilder();
-                String data = sb.ToString();
-                // A null table passes null on, which deletes the setting.
-                SetStringValue(key, caption, data);
+                SetStringValue(key, caption, sw.ToString());
             }
             else
+                // A null table passes null on, which deletes the setting.
                 SetStringValue(key, caption, null);
         }
 
@@ -671,8 +668,7 @@ namespace MilaVia.Classes
                 List<String> res = new List<String>();
                 // Nothing stored gives a copy of the default's contents.
                 String[] values = GetStringTableValue(Key, Caption, ((List<String>)DefaultValue).ToArray());
-                res.Clear();
-                res.AddRange(values);
+                    res.AddRange(values);
                 return res;
             }
             // Any other type gives null, which LoadProperites then leaves unassigned.

@@ -294,7 +294,7 @@ namespace MilaVia.Classes
         public static String StripParamAndArguments(String param, out IList<Object> arguments)
         {
             // Arguments is never null on return, even for empty input.
-            arguments = new List<object>(); ;
+            arguments = new List<object>();
             if (!String.IsNullOrEmpty(param))
             {
                 // "DATE;replace(a,b)" gives the name "DATE" and the arguments {"replace(a,b)"}.
@@ -314,9 +314,9 @@ namespace MilaVia.Classes
     public class MMStringFormaters : List<MMStringFormater>
     {
         /// <summary>
-        /// Number of InCount
+        /// Depth of nested FormatString calls.
         /// </summary>
-        private Int32 bInCount;
+        private Int32 recursionDepth;
         /// <summary>
         /// This function find Formater in the list.
         /// </summary>
@@ -582,11 +582,11 @@ namespace MilaVia.Classes
         public String FormatString(String inputString, Object sender)
         {
             //Check recursion walls
-            if (bInCount == 10)
+            if (recursionDepth == 10)
                 return inputString;
             try
             {
-                bInCount++;
+                recursionDepth++;
                 String result = "";
                 if (!String.IsNullOrEmpty(inputString))
                 {
@@ -642,7 +642,7 @@ namespace MilaVia.Classes
             finally
             {
                 // Runs on every exit, including exceptions, so the depth counter stays balanced.
-                bInCount--;
+                recursionDepth--;
             }
         }
         /// <summary>

@@ -250,7 +250,7 @@ namespace MilaVia.Classes
 
 	public static void CreateConsoleOutput(string title)
 		{
-		const int STD_OUTPUT_HANDLE = -0xb;
+		const int STD_OUTPUT_HANDLE = -11;
 		const int CP_CONSOLEOUTPUTCP = 437;
 		MMWin32.AllocConsole();
 		Console.Title = title;

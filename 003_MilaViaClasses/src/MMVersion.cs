@@ -1,5 +1,4 @@
 using System;
-using MilaVia.Classes;
 
 namespace MilaVia.Classes
 {
@@ -21,14 +20,7 @@ namespace MilaVia.Classes
 			for (int i = 0; i < Math.Max(sVersion1a.Length, sVersion2a.Length); i++)
 			{
 				int i1 = i < sVersion1a.Length ? MMUtils.GetAsInt(sVersion1a[i], -1) : -1;
-				int i2;
-				if (i < sVersion2a.Length)
-				{
-					i2 = MMUtils.GetAsInt(sVersion2a[i], -1);
-				}
-				else
-					i2 = -1;
-				
+				int i2 = i < sVersion2a.Length ? MMUtils.GetAsInt(sVersion2a[i], -1) : -1;
 				int res = i1.CompareTo(i2);
 				if (res != 0)
 					return (res);
