@@ -1,7 +1,7 @@
 /*
  * Stand-in for the few Windows user32/kernel32 functions that AIM's console path and window start
  * call through MilaVia.Classes.MMWin32. Windows' own DLLs do not exist under Mono on Linux; Mono maps them to
- * this library through MilaVia.Classes.dll.config (dllmap). Built with gcc by the 003 project.
+ * this library through MilaVia.Classes.dll.config (dllmap). Built with gcc by the MilaVia.Classes project.
  */
 #include <stddef.h>
 #include <stdlib.h>
