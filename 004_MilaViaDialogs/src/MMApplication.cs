@@ -10,7 +10,6 @@ using System.Text;
 
 using MilaVia.Types;
 using MilaVia.Classes;
-using MilaVia.Dialogs;
 
 namespace MilaVia.Dialogs
 {
@@ -67,12 +66,11 @@ namespace MilaVia.Dialogs
         /// </summary>
         static int WindowEnumProc(IntPtr hWnd, int lParam)
         {
-            StringBuilder title = new StringBuilder(255);
             // retrieve and test the window handle
-            IntPtr wparam = MMWin32.GetProp(hWnd, appName);
-            if (wparam.ToInt32() != 0)
+            IntPtr handle = MMWin32.GetProp(hWnd, appName);
+            if (handle.ToInt32() != 0)
             {
-                prevPtr = wparam;
+                prevPtr = handle;
                 return 0;
             }
             return 1;
@@ -335,7 +333,7 @@ namespace MilaVia.Dialogs
 
 		static public Form GetMainForm()
 		{
-			return (Form)mmMainForm;
+			return mmMainForm;
 		}
 		
         public string[] CmdLineArgs
@@ -408,9 +406,6 @@ namespace MilaVia.Dialogs
 		{
 			get
 			{
-				if (_resourceManager == null)
-					return null;
-
 				return _resourceManager;
 			}
 		}

@@ -295,8 +295,7 @@ namespace MilaVia.Dialogs
 
 		public string Translate(string objectToTranslate)
 		{
-			string s = MMUtils.ToString(MMApplication.DoTranslate(objectToTranslate));
-			return s;
+			return MMUtils.ToString(MMApplication.DoTranslate(objectToTranslate));
 		}
 
 		public static void CenterControl(Control oControl, Control oParentControl, int iLeftOffset)
@@ -467,14 +466,14 @@ namespace MilaVia.Dialogs
 						{
 							foreach (string sLang in MMApplication.GetLanguages())
 							{
-								uint hefFlags = 0;
+								uint menuFlags = 0;
 						
 								 if (sLang == MMApplication.GetLanguage())
 								{
-									hefFlags |= MENU_CHECKED;
+									menuFlags |= MENU_CHECKED;
 								}
 
-								MMWin32.AppendMenu(iMenuPopup, hefFlags, IDM_LANGUAGE_BASE + IDM_LANGUAGE_BASE_MAX, sLang);
+								MMWin32.AppendMenu(iMenuPopup, menuFlags, IDM_LANGUAGE_BASE + IDM_LANGUAGE_BASE_MAX, sLang);
 								IDM_LANGUAGE_BASE_MAX++;
 							}
 						}
@@ -556,8 +555,7 @@ namespace MilaVia.Dialogs
 			{
 				string sParam = string.Empty;
 
-				MMWin32.COPYDATASTRUCT cdsd = new MMWin32.COPYDATASTRUCT();
-				cdsd = (MMWin32.COPYDATASTRUCT) Marshal.PtrToStructure (m.LParam, typeof(MMWin32.COPYDATASTRUCT));
+				MMWin32.COPYDATASTRUCT cdsd = (MMWin32.COPYDATASTRUCT) Marshal.PtrToStructure (m.LParam, typeof(MMWin32.COPYDATASTRUCT));
 				if ( cdsd.cbData > 0 )
 				{
 					sParam = Marshal.PtrToStringAnsi(cdsd.lpData);

@@ -397,7 +397,7 @@ namespace MilaVia.Dialogs
 			}
 		}
 
-		private void HideOrShowMessages(object sendert, EventArgs args)
+		private void HideOrShowMessages(object sender, EventArgs args)
 		{
 			if (LogViewVisible == true)
 			{

@@ -283,7 +283,6 @@ namespace MilaVia.Dialogs
         private void ParseGetData(string retData, MMWebInterface.HttpParameters parameters)
         {
             string[] s1 = null;
-            int pC = 0;
 
             // Example: "GET /p?a=1&b=x+y HTTP/1.1" leaves "a=1&b=x+y", which gives a = "1" and b =
             // "x y".
@@ -301,7 +300,6 @@ namespace MilaVia.Dialogs
                 if (s2.Length > 1)
                     parameters.Add(s2[0], Html2String(s2[1]));
                 retData = s1[1];
-                pC += 1;
             }
             if (!String.IsNullOrEmpty(retData))
             {
@@ -319,7 +317,7 @@ namespace MilaVia.Dialogs
         private string Html2String(string str)
         {
             // Starts as null, so an empty input returns null and not an empty string.
-            string strt = null;
+            string decodedText = null;
             str = str.Trim();
             int counter = 0;
             while (counter < str.Length)
@@ -339,11 +337,11 @@ namespace MilaVia.Dialogs
                         bytes.Add(byte.Parse(tempStr, System.Globalization.NumberStyles.HexNumber));
                         counter += 3;
                     }
-                    strt += System.Text.Encoding.UTF8.GetString(bytes.ToArray());
+                    decodedText += System.Text.Encoding.UTF8.GetString(bytes.ToArray());
                 }
                 else if (str[counter] == '+')
                 {
-                    strt += " ";
+                    decodedText += " ";
                     counter += 1;
                 }
                 else
@@ -351,11 +349,11 @@ namespace MilaVia.Dialogs
                     // Decoding stops at the first carriage return and drops the rest.
                     if (str[counter] == '\r')
                         break;
-                    strt = strt + str[counter];
+                    decodedText = decodedText + str[counter];
                     counter += 1;
                 }
             }
-            return strt;
+            return decodedText;
         }
     }
 

@@ -176,17 +176,17 @@ namespace MilaVia.Dialogs
                     if (fieldInfo.FieldType != typeof(System.IntPtr) && !fieldInfo.FieldType.IsPointer)
                     {//nie wolno sprawdzac tego typu
 
-                        bool SprawdzaneJest = true;
-                        object[] MMParametryArray = fieldInfo.GetCustomAttributes(typeof(MMTranslationAttribute), true);
-                        if (MMParametryArray != null)
-                            foreach (MMTranslationAttribute attribute in MMParametryArray)
+                        bool translateField = true;
+                        object[] attributes = fieldInfo.GetCustomAttributes(typeof(MMTranslationAttribute), true);
+                        if (attributes != null)
+                            foreach (MMTranslationAttribute attribute in attributes)
                                 if (!attribute.AllowTranslate)
                                 {
-                                    SprawdzaneJest = false;
+                                    translateField = false;
                                     break;
                                 }
 
-                        if (SprawdzaneJest)
+                        if (translateField)
                         {
                             try
                             {
