@@ -33,7 +33,7 @@ namespace MilaVia.Dialogs
 			st.dwData = IntPtr.Zero;
 			st.cbData = message.Length + 1;
 			st.lpData = ptr;
-			MMWin32.SendMessage(hWnd, 0x004A, 0, ref st);
+			MMWin32.SendMessage(hWnd, MMWin32.WM_COPYDATA, 0, ref st);
 			Marshal.FreeHGlobal(ptr);
 		}
 
