@@ -385,10 +385,9 @@ namespace AlbeFen
 
             if (Vci.Mappings.CreateNonExistingEntries)
             {
-                string extraLine = "";
+                string extraLine;
                 foreach (MMStringFormater m in Vci.Mappings)
                 {
-                    extraLine = "";
                     if (GetExtraLine(out extraLine, m, htmlStyle, checkList))
                     {
                         sb.AppendLine(extraLine);
@@ -480,7 +479,6 @@ namespace AlbeFen
           try { 
             while ((new_line = sr.ReadLine()) != null)
             {
-                string readLine = new_line;
                 // In the default implementation every line is a begin marker and none is an end
                 // marker. The first line is therefore never processed, and all later lines are.
                 if (IsBeginOfVersionInfo(new_line) && !startReached)
@@ -617,7 +615,7 @@ namespace AlbeFen
         public virtual string GetValueFromVersionFile(string sFileName, string Id)
         {
             string retVal = "";
-            VersionEntry entry = Vci.Mappings.GetdEntry(Entry, Id);
+            VersionEntry entry = Vci.Mappings.GetEntry(Entry, Id);
             if (entry == null) return retVal;
             string new_line;
             StreamReader sr = new StreamReader(sFileName, System.Text.Encoding.Default);
@@ -754,7 +752,6 @@ namespace AlbeFen
         /// </summary>
         public override string GetValueFromLine(string line) // Assembly etc
         {
-            string TAG = assemblyOpeningString + this.mask;
             line = line.Trim();
             if (!line.StartsWith(assemblyOpeningString)) return null;
             line = line.Remove(0, assemblyOpeningString.Length);
@@ -775,8 +772,7 @@ namespace AlbeFen
             Int32 p = line.IndexOf("\"");
             if (p >= 0)
             {
-                Int32 p2 = 0;
-                p2 = line.Length - 1;
+                Int32 p2 = line.Length - 1;
                 for (; p2 > 0; p2--)
                 {
                     if (line[p2] == '"') break;

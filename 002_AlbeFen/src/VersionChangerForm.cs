@@ -3,11 +3,7 @@ using MilaVia.Dialogs;
 using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
-using S = System;
-using SC = System.Collections.Generic;
-using C = System.ComponentModel;
-using D = System.Drawing;
-using W = System.Windows.Forms;
+using System.Collections.Generic;
 using MilaVia.Classes;
 using MilaVia.Types;
 
@@ -145,7 +141,7 @@ namespace AlbeFen
             {
                 // The form state is copied into _mappings before saving. Edits that exist only in
                 // the controls or menus would otherwise be missing from the file.
-                AssingFormToMappings(_mappings);
+                AssignFormToMappings(_mappings);
                 MMSettingsHolder holder = new MMSettingsHolder(filename);
                 _mappings.SaveToSettings(holder);
                 _settingsFileName = filename;
@@ -279,7 +275,7 @@ namespace AlbeFen
         [MMMainMenuAttribute("{100}Help|{100}{-}About...", "info", "CanDoIfNotBusy")]
         public void DoAbout(object sender, EventArgs e)
         {
-            MMAboutDialog.ShowAbout((string)null, "contact@vendor.example", (string)null, "AIM", "Application Information Manager", (string)null, FormStartPosition.CenterParent);
+            MMAboutDialog.ShowAbout(null, "contact@vendor.example", null, "AIM", "Application Information Manager", null, FormStartPosition.CenterParent);
         }
 
         // Action menu listing
@@ -458,14 +454,12 @@ namespace AlbeFen
                 RebuildGroupBoxControls(mappings);
                 listView.BeginUpdate();
                 listView.Items.Clear();
-                bool isRdOnly;
+                bool added;
                 foreach (string projpath in mappings.VersionChangerAddedProjects)
                 {
-                    // file could have been added here
-                    isRdOnly = false;
                     // Paths that AddFile rejects (it returns null) are silently dropped from the
                     // list. They will also disappear from the mappings on the next save.
-                    VersionFile file = VersionChangerScanThread.AddFile(projpath, listView.Items, this, out isRdOnly);
+                    VersionFile file = VersionChangerScanThread.AddFile(projpath, listView.Items, this, out added);
                     if (null != file)
                     {
                         // The checked state comes from the saved selection list. It is set while
@@ -490,11 +484,11 @@ namespace AlbeFen
                 VersionChangerMappingControl mapControl = sender as VersionChangerMappingControl;
                 string tagName = MMUtils.GetAsString(mapControl.Tag);
                 VersionChangerMapping mapping = mappings.Find(tagName);
-                mapControl.AssingControlToVersionChangerMapping(mapping);
+                mapControl.AssignControlToVersionChangerMapping(mapping);
             }
         }
 
-        private void AssingFormToMappings(VersionChangerMappings mappings)
+        private void AssignFormToMappings(VersionChangerMappings mappings)
         {
             foreach (Control c in leftGroupBox.Controls)
             {
@@ -502,24 +496,24 @@ namespace AlbeFen
             }
             if (null == mappings.VersionChangerAddedProjects)
             {
-                mappings.VersionChangerAddedProjects = new SC.List<string>();
+                mappings.VersionChangerAddedProjects = new List<string>();
             }
             // Both lists are rebuilt from the list view, so the list view is the only source for
             // the saved project set. Duplicate full paths are stored once.
             mappings.VersionChangerAddedProjects.Clear();
             mappings.VersionChangerSelectedFiles.Clear();
-            foreach (VersionFile pholder in listView.Items)
+            foreach (VersionFile versionFile in listView.Items)
             {
                 if (mappings.VersionChangerAddedProjects.IndexOf(
-                    pholder.projectFileInfo.FullName.ToString()) < 0)
+                    versionFile.projectFileInfo.FullName) < 0)
                 {
-                    mappings.VersionChangerAddedProjects.Add(pholder.projectFileInfo.FullName.ToString());
+                    mappings.VersionChangerAddedProjects.Add(versionFile.projectFileInfo.FullName);
                 }
-                if (pholder.Checked && 
+                if (versionFile.Checked && 
                     mappings.VersionChangerSelectedFiles.IndexOf(
-                    pholder.projectFileInfo.FullName.ToString()) < 0)
+                    versionFile.projectFileInfo.FullName) < 0)
                 {
-                    mappings.VersionChangerSelectedFiles.Add(pholder.projectFileInfo.FullName.ToString());
+                    mappings.VersionChangerSelectedFiles.Add(versionFile.projectFileInfo.FullName);
                 }
             }
             // The settings menu items exist only after OnShown has run. This method therefore
@@ -533,22 +527,22 @@ namespace AlbeFen
         {
             if (e.Item  is VersionFile)
             {
-                VersionFile pholder = e.Item  as VersionFile;
+                VersionFile versionFile = e.Item  as VersionFile;
                 // The selection list is kept in step with each check change, so it matches what
                 // the user sees without a full rebuild.
-                int idsel = _mappings.VersionChangerSelectedFiles.IndexOf(pholder.projectFileInfo.FullName);
-                if (pholder.Checked)
+                int selectedIndex = _mappings.VersionChangerSelectedFiles.IndexOf(versionFile.projectFileInfo.FullName);
+                if (versionFile.Checked)
                 {
-                    if (idsel < 0)
+                    if (selectedIndex < 0)
                     {
-                        _mappings.VersionChangerSelectedFiles.Add(pholder.projectFileInfo.FullName);
+                        _mappings.VersionChangerSelectedFiles.Add(versionFile.projectFileInfo.FullName);
                     }
                 }
                 else
                 {
-                    if (idsel >= 0)
+                    if (selectedIndex >= 0)
                     {
-                        _mappings.VersionChangerSelectedFiles.RemoveAt(idsel);
+                        _mappings.VersionChangerSelectedFiles.RemoveAt(selectedIndex);
                     }
                 }
             }
@@ -661,7 +655,7 @@ namespace AlbeFen
             // when there is no selection file name yet.
             if (RememberCurrentSession)
             {
-                AssingFormToMappings(_mappings);
+                AssignFormToMappings(_mappings);
                 _mappings.SaveToSettings(MMApplication.GetSettings());
             }
         }
@@ -738,14 +732,14 @@ namespace AlbeFen
             if (sender is VersionChangerMappingControl)
             {
                 VersionChangerMappingControl mapControl = sender as VersionChangerMappingControl;
-                MMTextBoxFormaterForm tbff = new MMTextBoxFormaterForm(_mappings, ExampleForFormating);
-                tbff.TextBox.Text = mapControl.Text;
-                if (tbff.ShowDialog() == DialogResult.OK)
+                MMTextBoxFormaterForm formaterForm = new MMTextBoxFormaterForm(_mappings, ExampleForFormating);
+                formaterForm.TextBox.Text = mapControl.Text;
+                if (formaterForm.ShowDialog() == DialogResult.OK)
                 {
-                    mapControl.Text = tbff.TextBox.Text;
+                    mapControl.Text = formaterForm.TextBox.Text;
                     UpdateControls(true);
                 }
-                tbff.Dispose();
+                formaterForm.Dispose();
             }
         }
 
@@ -782,11 +776,11 @@ namespace AlbeFen
                     // and htmlClosingStr. Text before it is drawn in the info colour, the span in
                     // the caption colour, and the rest after it. The span is only treated as
                     // marked when the closing marker comes after the opening one.
-                    int hof_op = str.IndexOf(VersionEntry.htmlOpeningStr);
-                    int hof_cl = str.IndexOf(VersionEntry.htmlClosingStr);
-                    if (hof_op >= 0 && hof_cl > hof_op)
+                    int openingIndex = str.IndexOf(VersionEntry.htmlOpeningStr);
+                    int closingIndex = str.IndexOf(VersionEntry.htmlClosingStr);
+                    if (openingIndex >= 0 && closingIndex > openingIndex)
                     {
-                        str = str.Substring(0, hof_op);
+                        str = str.Substring(0, openingIndex);
                         e.Graphics.DrawString(str, toolTipFont, SystemBrushes.InfoText, x, y);
                         x += Convert.ToInt32(e.Graphics.MeasureString(str, toolTipFont).Width);
 
@@ -795,13 +789,13 @@ namespace AlbeFen
                         // closing at 7, the span is Substring(5, 2) = "cd" and the tail is
                         // Substring(11, 2) = "ef". Marker strings of any other length would cut
                         // the text in the wrong places.
-                        str = lines[i].Substring(hof_op + 3
-                            , hof_cl - hof_op - 3);
+                        str = lines[i].Substring(openingIndex + 3
+                            , closingIndex - openingIndex - 3);
                         e.Graphics.DrawString(str, toolTipFont, SystemBrushes.ActiveCaption, x, y);
                         x += Convert.ToInt32(e.Graphics.MeasureString(str, toolTipFont).Width);
 
-                        str = lines[i].Substring(hof_cl + 4,
-                            lines[i].Length - hof_cl - 4);
+                        str = lines[i].Substring(closingIndex + 4,
+                            lines[i].Length - closingIndex - 4);
                     }
                     if (string.IsNullOrEmpty(str) == false)
                     {

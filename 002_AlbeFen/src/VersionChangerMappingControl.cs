@@ -50,7 +50,7 @@ namespace AlbeFen
             Enabled = !mapping.ReadOnly;
         }
 
-        public void AssingControlToVersionChangerMapping(VersionChangerMapping mapping)
+        public void AssignControlToVersionChangerMapping(VersionChangerMapping mapping)
         {
             if (mapping == null)
                 return;

@@ -103,7 +103,7 @@ namespace AlbeFen
             return null;
         }
 
-        public VersionEntry GetdEntry(MappingEntryKind kind, string id)
+        public VersionEntry GetEntry(MappingEntryKind kind, string id)
         {
             VersionChangerMapping mapping = Find(id);
             return mapping == null ? null : mapping.GetEntry(kind);
