@@ -329,7 +329,7 @@ namespace MilaVia.Dialogs
 						}
 						else if (!string.IsNullOrEmpty(lastMessage))
 						{
-							text = MMUtils.GetAsString(lastMessage);
+							text = lastMessage;
 						}
 						else
 						{
