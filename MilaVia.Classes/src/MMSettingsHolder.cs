@@ -668,7 +668,7 @@ namespace MilaVia.Classes
                 List<String> res = new List<String>();
                 // Nothing stored gives a copy of the default's contents.
                 String[] values = GetStringTableValue(Key, Caption, ((List<String>)DefaultValue).ToArray());
-                    res.AddRange(values);
+                res.AddRange(values);
                 return res;
             }
             // Any other type gives null, which LoadProperites then leaves unassigned.
